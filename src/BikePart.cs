@@ -1,0 +1,20 @@
+using HandyUtilities;
+using UnityEngine;
+
+/// <summary>
+/// Empty component.
+/// </summary>
+public class BikePart : MonoBehaviour
+{
+    // Start is called before the first frame update
+    void Start()
+    {
+        
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        
+    }
+}
