@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Analytics;
-using SocialPlatforms;
 using UnityEngine.Networking;
 using HandyUtilities;
 using HandyUtilities.PoolSystem;

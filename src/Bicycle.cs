@@ -4,7 +4,6 @@ using UnityEngine.UI;
  
 using UnityEngine.Purchasing;
  
-using Assets.Scripts;
  
     /// <summary>
     /// Wheel and frame bodies are public so the Inspector can assign them.

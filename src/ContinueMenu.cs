@@ -107,7 +107,7 @@ public class ContinueMenu : DUIPanel
     {
         StopAllCoroutines();
         HideWithAnimation();
-        Game.onGameOver();
+        Game.onGameOver.Invoke();
     }
 
     void RearrangeButtons()

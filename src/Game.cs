@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using Analytics;
-using Event;
 using HandyUtilities;
 using UnityEngine;
 using UnityEngine.Events;

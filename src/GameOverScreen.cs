@@ -182,7 +182,7 @@ public class GameOverScreen : DUIPanel
         Game.UI.FadeOut(() =>
         {
             SetTexts();
-        },0.5f);        
+        },0.5f, 0f);        
     }
 
     public void SetTexts()

@@ -17,7 +17,7 @@ public class PlayScreen : DUIPanel {
 
     public Button resumeButton;
     public DUIButton pauseButton;
-    public DUIRaycaster tapToPlayButton;
+    public Raycaster tapToPlayButton;
 
     public CurvedAnimation resumeButtonAnimation;
     float resumeButtonYpos;

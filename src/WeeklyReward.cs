@@ -242,7 +242,7 @@ public class WeeklyReward : MonoBehaviour
 
         for (int i = 0; i < cointCount; i++)
         {
-            coinPositions[i] = coinStartPoint + (Vector3)Geometry.RandomVector2(10f, 100f);
+            coinPositions[i] = coinStartPoint + (Vector3)HandyUtilities.Geometry.RandomVector2(10f, 100f);
             coinTimers[i] = 0;
             // The int overload of Random.Range excludes its top value, so speeds are 8 to 11. At
             // 10, a coin's flight takes 0.1 s.
