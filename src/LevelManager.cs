@@ -16,3 +16,15 @@ public class Level
     /// </summary>
     public List<PathChunk> paths = new List<PathChunk>(1000);
 }
+
+/// <summary>
+/// One path of a level: its length and the obstacles placed on it. A struct, so the pre-sized
+/// entries of Level.paths read past the generated ones are zeroes, not nulls.
+/// </summary>
+[System.Serializable]
+public struct PathChunk
+{
+    public float length;
+    public int obstacleCount;
+    public int obstacleIndex;
+}

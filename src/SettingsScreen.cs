@@ -59,6 +59,8 @@ public class SettingsScreen : DUIPanel
         elements.restoreButton.onClick.AddListener(OnRestorePressed);
         elements.backButton.onClick.AddListener(OnBackPressed);
         elements.pelnodorButton.onClick.AddListener(OnPELNODORPressed);
+        elements.facebookButton.onClick.AddListener(OnFBPressed);
+        elements.twitterButton.onClick.AddListener(OnTwitterPressed);
 
         muteToggle.onToggleChange.AddListener(OnMuteToggle);
     }

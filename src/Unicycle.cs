@@ -37,6 +37,8 @@ public class Unicycle : MonoBehaviour
     RigidbodyPos seatPos;
     RigidbodyPos wheelPos;
 
+    void Start() { Init(); }
+
     public void Init()
     {
         wheelHinge = new ReusableHingeJoint(wheel.GetComponent<HingeJoint>());
