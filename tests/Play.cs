@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -17,6 +18,13 @@ public sealed class Play : IDisposable
     // A session on the save of an earlier one (a restart), or on a new install when data is null.
     public Play(string data, params string[] options)
     {
+        // C# binds `new Play("--lang", "Russian")` here, not to Play(params string[]): an option in
+        // the data slot is an option.
+        if (data != null && data.StartsWith("--"))
+        {
+            options = new[] { data }.Concat(options).ToArray();
+            data = null;
+        }
         this.data = data ?? Directory.CreateTempSubdirectory("colortrail-test-").FullName;
         Console.SetOut(log);
         var args = new System.Collections.Generic.List<string> { "--data", this.data, "--seed", "1" };
