@@ -1,0 +1,199 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Xunit;
+
+// Runs played as a player would, for the death, game over and coins tests.
+static class DeathRuns
+{
+    static object Field(string name) =>
+        typeof(Controller).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game.controller);
+
+    // Claims the daily reward, closes it and starts a run in the given mode.
+    public static void Start(Play play, bool endless)
+    {
+        play.Do("wait 2", "click ClaimButton", "wait 3", "click RewardCloseButton", "wait 1",
+            endless ? "click EndlessModeButton" : "click LevelModeButton", "wait 1");
+    }
+
+    // Taps at each corner and before each obstacle until the player has turned that many times.
+    public static void Turn(Play play, int turns)
+    {
+        int start = Game.score;
+        for (int i = 0; i < 6000 && !Game.controller.player.dead && System.Math.Abs(Game.score - start) < turns; i++)
+        {
+            Controller c = Game.controller;
+            float d = (float)Field("distance");
+            RopeBase rope = ((List<RopeBase>)Field("ropePool"))[(int)Field("closestRope")];
+            bool obstacle = d > 2f && !c.isJumping && rope.IsCloseToObstacle(c.player.cachedTransform.localPosition, 3f);
+            play.Do(d < 0.3f || obstacle ? "tap" : "wait 0.017");
+        }
+        Assert.Equal(turns, System.Math.Abs(Game.score - start));
+    }
+
+    // Stops tapping: the player runs off the next corner; returns the state once the death is handled.
+    public static string Die(Play play)
+    {
+        string s = "";
+        for (int i = 0; i < 40 && !s.Contains("panel ContinueMenu") && !s.Contains("panel GameOverScreen"); i++)
+            s = play.Do("wait 0.5", "state");
+        return s;
+    }
+}
+
+public class DeathTests
+{
+    // Job 7: a death at score 3 offers the continue; the video resurrects with a 3-2-1 countdown and
+    // the run goes on (the continue timer does not end it later).
+    [Fact]
+    public void WatchingAVideoResurrectsWithACountdown()
+    {
+        using var play = new Play();
+        DeathRuns.Start(play, true);
+        DeathRuns.Turn(play, 3);
+        Assert.Contains("panel ContinueMenu: \"CONTINUE?\"", DeathRuns.Die(play));
+        string s = play.Do("click WatchVideoButton", "state");
+        Assert.Contains("[Ad] AdMob rewarded ad", s);
+        Assert.DoesNotContain("panel ContinueMenu", s);
+        Assert.Contains("panel ContinueCountDownText: \"3\"", s);
+        Assert.Contains("timeScale 0", s);
+        Assert.Contains("panel ContinueCountDownText: \"2\"", play.Do("wait 0.7", "state"));
+        Assert.Contains("panel ContinueCountDownText: \"1\"", play.Do("wait 0.7", "state"));
+        s = play.Do("wait 0.7", "state");
+        Assert.DoesNotContain("ContinueCountDownText", s);
+        Assert.Contains("timeScale 1", s);
+        Assert.False(Game.controller.player.dead);
+        DeathRuns.Turn(play, 2);
+        Assert.Equal(5, Game.score);
+        Assert.DoesNotContain("panel GameOverScreen", play.Do("state"));
+        Assert.Equal(0, Game.userData.endlessAttemptsCount);
+    }
+
+    // Rule: continuing costs 20 coins (shown on the button) and resurrects.
+    [Fact]
+    public void PayingTwentyCoinsContinues()
+    {
+        using var play = new Play();
+        DeathRuns.Start(play, true);
+        DeathRuns.Turn(play, 3);
+        Assert.Contains("panel ContinueMenu: \"CONTINUE?\" \"3\" \"WATCH VIDEO\" \"20\"", DeathRuns.Die(play));
+        int coins = Game.coins;
+        play.Do("click PayCoinsButton", "wait 2.5");
+        Assert.Equal(coins - 20, Game.coins);
+        Assert.False(Game.controller.player.dead);
+        Assert.DoesNotContain("panel ContinueMenu", play.Do("state"));
+        Assert.Equal(0, Game.userData.endlessAttemptsCount);
+    }
+
+    // Rule: "no thanks", or the 3-second timer running out, ends the run with the game over screen.
+    [Theory]
+    [InlineData("click NoThanksButton")]
+    [InlineData("wait 3.2")]
+    public void CancelOrTimerEndsTheRun(string command)
+    {
+        using var play = new Play();
+        DeathRuns.Start(play, true);
+        DeathRuns.Turn(play, 3);
+        Assert.Contains("panel ContinueMenu: \"CONTINUE?\" \"3\"", DeathRuns.Die(play));
+        Assert.Contains("panel ContinueMenu: \"CONTINUE?\" \"1\"", play.Do("wait 2.2", "state"));
+        string s = play.Do(command, "wait 1", "state");
+        Assert.DoesNotContain("panel ContinueMenu", s);
+        Assert.Contains("panel GameOverScreen: \"ENDLESS MODE\" \"SCORE  3\"", s);
+        Assert.Equal(1, Game.userData.endlessAttemptsCount);
+    }
+
+    // Rule (Game.KillPlayer): one continue a run, offered in endless mode from score 3, in level
+    // mode from level 4 after 3 turns.
+    [Theory]
+    [InlineData(true, 1, 2, false)]
+    [InlineData(true, 1, 3, true)]
+    [InlineData(false, 5, 2, false)]
+    [InlineData(false, 5, 3, true)]
+    public void ContinueIsOfferedAfterThreeTurns(bool endless, int level, int turns, bool offered)
+    {
+        using var play = new Play();
+        Game.userData.currentLevel = level;
+        Game.userData.completedTutorial = true;
+        DeathRuns.Start(play, endless);
+        DeathRuns.Turn(play, turns);
+        string s = DeathRuns.Die(play);
+        Assert.Equal(offered, s.Contains("panel ContinueMenu"));
+        Assert.Equal(!offered, s.Contains("panel GameOverScreen"));
+        if (offered)
+        {
+            // The second death of the run goes straight to game over.
+            play.Do("click PayCoinsButton", "wait 2.5");
+            Assert.Contains("panel GameOverScreen", DeathRuns.Die(play));
+        }
+    }
+
+    // Job 8: the game over screen's texts follow the mode; mode switch, settings and back, play again.
+    [Fact]
+    public void GameOverScreenSwitchesModeOpensSettingsAndPlaysAgain()
+    {
+        using var play = new Play();
+        DeathRuns.Start(play, true);
+        DeathRuns.Turn(play, 2);
+        string s = DeathRuns.Die(play);
+        Assert.Contains("panel GameOverScreen: \"ENDLESS MODE\" \"SCORE  2\" \"BEST\" \"BEST   2\" \"TRIES 1\"", s);
+        Assert.Contains("\"SHARE\"", s);
+        s = play.Do("click ModeButton", "wait 1.2", "state");
+        Assert.Contains("panel GameOverScreen: \"LEVEL MODE\" \"LEVEL   1\"", s);
+        Assert.DoesNotContain("\"SHARE\"", s);
+        Assert.False(Game.userData.endlessMode);
+        s = play.Do("click SettingsButton", "wait 1", "state");
+        Assert.Contains("panel SettingsScreen", s);
+        Assert.DoesNotContain("panel GameOverScreen", s);
+        s = play.Do("click BackButton", "wait 1", "state");
+        Assert.Contains("panel GameOverScreen: \"LEVEL MODE\"", s);
+        Assert.DoesNotContain("panel SettingsScreen", s);
+        s = play.Do("click GameOverPlayButton", "wait 1", "state");
+        Assert.DoesNotContain("panel GameOverScreen", s);
+        Assert.Contains("panel PlayScreen", s);
+        Assert.Contains("mode level", s);
+        Assert.False(Game.controller.player.dead);
+    }
+
+    // Job 15: a death takes a screenshot into the data folder; share sends it with the text.
+    [Fact]
+    public void DeathScreenshotIsSharedWithTheText()
+    {
+        using var play = new Play();
+        DeathRuns.Start(play, true);
+        string path = play.data + "/screenshot.png";
+        File.WriteAllText(path, "old");
+        DeathRuns.Die(play);
+        Assert.Contains("[Screenshot] " + path, play.output);
+        Assert.NotEqual("old", File.ReadAllText(path));
+        Assert.Contains("Please check your internet connection!", play.Do("offline", "click ShareButton"));
+        Assert.DoesNotContain("[Share]", play.output);
+        string s = play.Do("online", "click ShareButton");
+        Assert.Contains("android.intent.action.SEND", s);
+        Assert.Contains("android.intent.extra.STREAM=file://" + path, s);
+        Assert.Contains("android.intent.extra.TEXT=\"OMG #ColorTrail is my new addiction!", s);
+    }
+
+    // Job 16: sign-in at launch, the leaderboard and achievements screens, reports of attempts, the
+    // level reached and the endless best.
+    [Fact]
+    public void GooglePlayGetsSignInScreensAndReports()
+    {
+        using var play = new Play();
+        Assert.Contains("[GooglePlay] signed in", play.output);
+        Game.userData.currentLevel = 3;
+        Game.userData.completedTutorial = true;
+        DeathRuns.Start(play, false);
+        DeathRuns.Turn(play, 3);
+        play.Do("wait 5", "click TapToPlayButton", "wait 1");
+        Assert.Equal(4, Game.userData.currentLevel);
+        Assert.Contains("[GooglePlay] score 3 reported to leaderboard leaderboard_level", play.output);
+        DeathRuns.Die(play);
+        Assert.Contains("[GooglePlay] score 1 reported to leaderboard leaderboard_attempts", play.output);
+        play.Do("click ModeButton", "wait 1.2", "click GameOverPlayButton", "wait 1");
+        DeathRuns.Turn(play, 2);
+        string s = DeathRuns.Die(play);
+        Assert.Contains("[GooglePlay] score 2 reported to leaderboard leaderboard_endless_best", s);
+        Assert.Contains("[GooglePlay] leaderboard screen shown", play.Do("click LeaderboardButton"));
+        Assert.Contains("[GooglePlay] achievements screen shown", play.Do("click AchievementsButton"));
+    }
+}
