@@ -220,10 +220,9 @@ public static class Program
             ", best " + d.highscore + ", timeScale " + Time.timeScale);
         Controller c = Game.controller;
         var values = new List<string>();
-        for (System.Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && (f.FieldType.IsPrimitive || f.FieldType.IsEnum))
-                    values.Add(f.Name + "=" + System.Convert.ToString(f.GetValue(c), System.Globalization.CultureInfo.InvariantCulture));
+        foreach (FieldInfo f in JsonUtility.SerializedFields(c.GetType()))
+            if (f.FieldType.IsPrimitive || f.FieldType.IsEnum)
+                values.Add(f.Name + "=" + System.Convert.ToString(f.GetValue(c), System.Globalization.CultureInfo.InvariantCulture));
         values.Add("active=" + c.active);
         if (c.player) values.Add("player dead=" + c.player.dead + " dropped=" + c.player.dropped);
         Console.Out.WriteLine("controller " + string.Join(", ", values));

@@ -30,8 +30,9 @@ namespace UnityEngine
                 return (T)ReadObject(typeof(T), doc.RootElement, 0);
         }
 
-        // Unity's rule: instance fields that are public or [SerializeField], not readonly or [NonSerialized],
-        // of a type Unity serializes; base class fields first.
+        // Unity's serialization rule, which JsonUtility, Instantiate and the scene loader share: instance fields
+        // that are public or [SerializeField], not readonly or [NonSerialized], of a type Unity serializes; base
+        // class fields first.
         internal static List<FieldInfo> SerializedFields(Type type)
         {
             var chain = new List<Type>();
@@ -41,20 +42,25 @@ namespace UnityEngine
             foreach (Type t in chain)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public |
                                                     BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute))) continue;
-                    if (!f.IsPublic && !f.IsDefined(typeof(SerializeField))) continue;
-                    if (IsSerializableType(f.FieldType)) fields.Add(f);
-                }
+                    if (IsSerialized(f)) fields.Add(f);
             return fields;
         }
 
+        internal static bool IsSerialized(FieldInfo f)
+        {
+            return !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) &&
+                   (f.IsPublic || f.IsDefined(typeof(SerializeField))) && IsSerializableType(f.FieldType);
+        }
+
+        // Plain values, engine objects, and [Serializable] classes and structs of the game's own (not .NET's, not
+        // delegates), or an array or list of one of them.
         static bool IsSerializableType(Type t)
         {
             Type e = ElementType(t);
             if (e != null) return ElementType(e) == null && IsSerializableType(e);
             return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) ||
-                   (t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract);
+                   (t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !t.IsGenericTypeDefinition &&
+                    !typeof(Delegate).IsAssignableFrom(t) && !(t.Namespace ?? "").StartsWith("System"));
         }
 
         static Type ElementType(Type t)

@@ -108,6 +108,7 @@ namespace UnityEngine
         }
     }
 
+    [System.Serializable]
     public struct LayerMask
     {
         static readonly Dictionary<int, string> s_names = new Dictionary<int, string>();

@@ -316,24 +316,11 @@ namespace UnityEngine
             {
                 bool engine = IsEngine(t);
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (engine || IsSerialized(f)) f.SetValue(to, Copy(f.GetValue(from), map, engine));
+                    if (engine || JsonUtility.IsSerialized(f)) f.SetValue(to, Copy(f.GetValue(from), map, engine));
             }
         }
 
         static bool IsEngine(Type t) => t.Namespace != null && t.Namespace.StartsWith("UnityEngine");
-
-        static bool IsSerialized(FieldInfo f) =>
-            (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsInitOnly && !f.IsDefined(typeof(System.NonSerializedAttribute)) && IsSerializable(f.FieldType);
-
-        static bool IsSerializable(Type t)
-        {
-            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
-            if (typeof(System.Delegate).IsAssignableFrom(t) || t.IsInterface || t.IsAbstract) return false;
-            if (t.IsArray) return t.GetArrayRank() == 1 && IsSerializable(t.GetElementType());
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializable(t.GetGenericArguments()[0]);
-            if (IsEngine(t)) return true;
-            return t.IsDefined(typeof(System.SerializableAttribute), false) && !t.IsGenericTypeDefinition && (t.Namespace == null || !t.Namespace.StartsWith("System"));
-        }
 
         static object Copy(object value, Dictionary<Object, Object> map, bool engine)
         {

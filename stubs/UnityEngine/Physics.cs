@@ -151,12 +151,14 @@ namespace UnityEngine
 
     public class FixedJoint : Joint { }
 
+    [System.Serializable]
     public struct JointLimits
     {
         public float min { get; set; }
         public float max { get; set; }
     }
 
+    [System.Serializable]
     public struct JointMotor
     {
         public float targetVelocity { get; set; }
