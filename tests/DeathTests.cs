@@ -1,14 +1,9 @@
-using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using Xunit;
 
 // Runs played as a player would, for the death, game over and coins tests.
 static class DeathRuns
 {
-    static object Field(string name) =>
-        typeof(Controller).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game.controller);
-
     // Claims the daily reward, closes it and starts a run in the given mode.
     public static void Start(Play play, bool endless)
     {
@@ -20,14 +15,7 @@ static class DeathRuns
     public static void Turn(Play play, int turns)
     {
         int start = Game.score;
-        for (int i = 0; i < 6000 && !Game.controller.player.dead && System.Math.Abs(Game.score - start) < turns; i++)
-        {
-            Controller c = Game.controller;
-            float d = (float)Field("distance");
-            RopeBase rope = ((List<RopeBase>)Field("ropePool"))[(int)Field("closestRope")];
-            bool obstacle = d > 2f && !c.isJumping && rope.IsCloseToObstacle(c.player.cachedTransform.localPosition, 3f);
-            play.Do(d < 0.3f || obstacle ? "tap" : "wait 0.017");
-        }
+        RunTests.Autoplay(play, () => System.Math.Abs(Game.score - start) >= turns, true, 100);
         Assert.Equal(turns, System.Math.Abs(Game.score - start));
     }
 
