@@ -101,11 +101,11 @@ public class CoinsTests
     [InlineData(48, 3, 1, null)]
     public void DailyStreakCountsOneDayAndResetsAfterASkippedDay(int hoursAgo, int streak, int expected, bool? reward)
     {
-        using var first = new Play();
-        Game.userData.lastTimePlayed = DateTime.Now.AddHours(-hoursAgo).ToString();
-        Game.userData.dayPlayedInARow = streak;
-        Game.SaveGame();
-        using var play = new Play(first.data);
+        using var play = new Play(RunTests.Save(d =>
+        {
+            d.lastTimePlayed = DateTime.Now.AddHours(-hoursAgo).ToString();
+            d.dayPlayedInARow = streak;
+        }));
         string s = play.Do("wait 2", "state");
         Assert.Equal(expected, Game.userData.dayPlayedInARow);
         Assert.Contains("panel WeeklyReward", s);
@@ -124,11 +124,11 @@ public class CoinsTests
     [InlineData(7, 200)]
     public void WeeklyRewardPaysTheDaysAmount(int day, int amount)
     {
-        using var first = new Play();
-        Game.userData.lastTimePlayed = DateTime.Now.AddHours(-24).ToString();
-        Game.userData.dayPlayedInARow = day - 1;
-        Game.SaveGame();
-        using var play = new Play(first.data);
+        using var play = new Play(RunTests.Save(d =>
+        {
+            d.lastTimePlayed = DateTime.Now.AddHours(-24).ToString();
+            d.dayPlayedInARow = day - 1;
+        }));
         play.Do("wait 2", "click ClaimButton", "wait 3");
         Assert.Equal(day, Game.userData.dayPlayedInARow);
         Assert.Equal(10 + amount, Game.coins);

@@ -169,14 +169,7 @@ public class ServicesTests
     [Fact]
     public void InterstitialEverySecondLevelCompletionAboveLevelTwo()
     {
-        string data;
-        using (var first = new Play())
-        {
-            Game.userData.currentLevel = 2;
-            Game.SaveGame();
-            data = first.data;
-        }
-        using var play = new Play(data);
+        using var play = new Play(RunTests.Save(d => d.currentLevel = 2));
         // One game over already counted; completing the tutorial's level 2 does not count.
         AdsService.SharedInstance().intercount = 1;
         play.Do("wait 1", "click LevelModeButton", "wait 2");
