@@ -20,12 +20,6 @@ namespace DynamicUI
             gameObject.SetActive(false);
         }
 
-        public override void Init(DUICanvas canvas)
-        {
-            base.Init(canvas);
-            s_instance = this;
-        }
-
         public void Open(string message)
         {
             Open(message, null);

@@ -25,7 +25,6 @@ namespace UnityEngine
         public static int touchCount => s_touches.Count;
         public static Touch GetTouch(int index) => s_touches[index];
         public static Vector3 mousePosition { get; private set; }
-        public static bool GetMouseButton(int button) => button == 0 && s_mouse;
         public static bool GetMouseButtonDown(int button) => button == 0 && s_mouseDown;
         public static bool GetMouseButtonUp(int button) => button == 0 && s_mouseUp;
         public static bool GetKeyDown(KeyCode key) => s_keysDown.Contains(key);

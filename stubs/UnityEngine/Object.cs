@@ -189,15 +189,6 @@ namespace UnityEngine
         public Transform transform => go.tr;
         public string tag { get => go.tag; set => go.tag = value; }
 
-        // A script's constructor: the parameterless one, else one whose parameters all have defaults.
-        internal static object New(Type type)
-        {
-            ConstructorInfo ctor = type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                .OrderBy(c => c.GetParameters().Length).FirstOrDefault(c => c.GetParameters().All(p => p.IsOptional));
-            return ctor != null ? ctor.Invoke(ctor.GetParameters().Select(p => p.DefaultValue).ToArray())
-                : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
-        }
-
         public Component GetComponent(Type type) => go.GetComponent(type);
         public T GetComponent<T>() => go.GetComponent<T>();
         public T[] GetComponents<T>() => go.GetComponents<T>();

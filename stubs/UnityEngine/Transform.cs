@@ -37,7 +37,6 @@ namespace UnityEngine
             set { SetParent(value); }
         }
 
-        public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
