@@ -219,9 +219,7 @@ namespace UnityEngine
                     using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(s_path)))
                         foreach (JsonProperty kind in doc.RootElement.EnumerateObject())
                             foreach (JsonProperty p in kind.Value.EnumerateObject())
-                                s_values[p.Name] = kind.Name == "int" ? p.Value.GetInt32()
-                                                 : kind.Name == "float" ? (float)p.Value.GetDouble()
-                                                 : (object)p.Value.GetString();
+                                s_values[p.Name] = kind.Name == "int" ? p.Value.GetInt32() : (object)p.Value.GetString();
                 }
                 return s_values;
             }
@@ -230,13 +228,10 @@ namespace UnityEngine
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static int GetInt(string key, int defaultValue = 0) =>
             Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) =>
-            Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") =>
             Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
 
         public static void SetInt(string key, int value) { Values[key] = value; }
-        public static void SetFloat(string key, float value) { Values[key] = value; }
         public static void SetString(string key, string value) { Values[key] = value ?? ""; }
         public static void DeleteAll() { Values.Clear(); }
 
@@ -246,11 +241,10 @@ namespace UnityEngine
             var kinds = new Dictionary<string, Dictionary<string, object>>
             {
                 ["int"] = new Dictionary<string, object>(),
-                ["float"] = new Dictionary<string, object>(),
                 ["string"] = new Dictionary<string, object>(),
             };
             foreach (var kv in values)
-                kinds[kv.Value is int ? "int" : kv.Value is float ? "float" : "string"][kv.Key] = kv.Value;
+                kinds[kv.Value is int ? "int" : "string"][kv.Key] = kv.Value;
             string dir = Path.GetDirectoryName(Path.GetFullPath(s_path));
             Directory.CreateDirectory(dir);
             File.WriteAllText(s_path, JsonSerializer.Serialize(kinds, new JsonSerializerOptions { WriteIndented = true }));
