@@ -81,7 +81,7 @@ public class ContinueMenu : DUIPanel
     void OnPayCoinsPressed()
     {
         MonoSingleton<Flurry>.Instance.LogEvent("On_Pay_Coins_Event", new Dictionary<string, string>() { { "20Coins_Pressed", "From_Continue_Screen" } });
-        // Coins are deducted without checking the balance first.
+        // The button is shown only when the balance covers the price (RearrangeButtons).
         Game.coins -= ressurectionPrice;
         OnPayCompleted();
     }
@@ -112,7 +112,7 @@ public class ContinueMenu : DUIPanel
 
     void RearrangeButtons()
     {
-        
+        payCoinsButton.gameObject.SetActive(Game.coins >= ressurectionPrice);
     }
 
     public override void Show()

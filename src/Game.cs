@@ -232,8 +232,8 @@ public class Game : MonoBehaviour
     void Awake()
     {
         // Localization runs before the save is loaded, so any text set later is already localized.
-        weeklyReward.Init();
         m_local.Init();
+        weeklyReward.Init();
         Local.LocalizeAll();
 
 		if (wipeSave) 
@@ -450,7 +450,7 @@ public class Game : MonoBehaviour
         }
         Application.CaptureScreenshot("screenshot.png");
         Debug.Log(screenShotPath);
-        // Only the coin text comes back here; the pause button stays hidden.
+        // Only the coin text comes back here; the pause button comes back with the next play screen.
         UI.playScreen.coinText.gameObject.SetActive(true);
     }
 

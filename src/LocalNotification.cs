@@ -20,10 +20,12 @@ public class LocalNotification : MonoBehaviour {
 	}
 
     /// <summary>
-    /// Only one reminder is pending at a time: what was scheduled before is cancelled.
+    /// Only one reminder is pending at a time: what was scheduled before is cancelled. The channel
+    /// is registered first, since Android drops a notification sent to an unregistered channel.
     /// </summary>
     public static void SetUpNotifications(string msg, int seconds)
     {
+        Init();
         AndroidNotificationCenter.CancelAllScheduledNotifications();
         AndroidNotification notification = new AndroidNotification();
         notification.Title = "Color Trail";

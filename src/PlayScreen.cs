@@ -79,6 +79,7 @@ public class PlayScreen : DUIPanel {
         coinText.gameObject.SetActive(true);
         levelText.gameObject.SetActive(true);
         attemptTxt.gameObject.SetActive(true);
+        pauseButton.gameObject.SetActive(true);
         base.Show();
         resumeButton.gameObject.SetActive(false);
         tipText.CrossFadeAlpha(1f, 0.3f, true);
@@ -146,6 +147,7 @@ public class PlayScreen : DUIPanel {
 
         Game.Resume();
         countDown.gameObject.SetActive(false);
+        pauseButton.gameObject.SetActive(true);
         Game.controller.isJumping = Game.controller.waitingForJumpAgain = false ;
         Game.controller.JumpIfNeeded();
     }

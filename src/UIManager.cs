@@ -102,9 +102,10 @@ public class UIManager : MonoBehaviour
 		iapScreen.Hide ();
 
         shadowsToggle.Init();
-        // The shadows listener is attached after this assignment, so this initial value cannot
-        // reach OnShadowsToggleChanged.
+        // The shadows listener is attached after this assignment, so the saved value is handed to
+        // OnShadowsToggleChanged directly.
         shadowsToggle.isOn = Game.userData.useShadows;
+        OnShadowsToggleChanged(Game.userData.useShadows);
 
         muteToggle.isOn = Game.userData.mute;
 

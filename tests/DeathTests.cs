@@ -139,6 +139,7 @@ public class DeathTests
         Assert.DoesNotContain("panel GameOverScreen", s);
         Assert.Contains("panel PlayScreen", s);
         Assert.Contains("mode level", s);
+        Assert.True(Game.UI.playScreen.pauseButton.gameObject.activeSelf);
         Assert.False(Game.controller.player.dead);
     }
 

@@ -10,7 +10,7 @@ public class LaunchTests
     {
         using var play = new Play(null, "--lang", "Russian");
         string state = play.Do("wait 2", "state");
-        Assert.Contains("panel WeeklyReward", state);
+        Assert.Contains("panel WeeklyReward: \"ЕЖЕДНЕВНАЯ НАГРАДА\"", state);
         Assert.Contains("panel StartPanel: \"НАЖМИ, ЧТОБЫ ИГРАТЬ\"", state);
         Assert.Contains("isShowingIntro=True", state);
         Assert.Contains("[GooglePlay] signed in", play.output);

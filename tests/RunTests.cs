@@ -65,6 +65,7 @@ public class RunTests
             string s = play.Do("wait 2", "state");
             Assert.Contains("\"DAY 1\" \"20\" \"DAY 2\" \"40\" \"DAY 3\" \"60\" \"DAY 4\" \"80\" \"CLAIM\"", s);
             Assert.Contains("[Notification] rewards \"Color Trail\": \"Your day 2 coins are ready!", play.output);
+            Assert.True(play.output.IndexOf("channel rewards (Rewards) registered") < play.output.IndexOf("[Notification] rewards"));
             s = play.Do("click ClaimButton", "wait 2", "state");
             Assert.Equal(30, Game.coins);
             Assert.Contains("\"NEXT REWARD IN\" \"23\" \"59\"", s);
@@ -95,7 +96,9 @@ public class RunTests
     public void StartMenuTogglesAndButtonsStartTheRun(string button, bool endless)
     {
         using var play = new Play();
-        play.Do("wait 2", "click MuteToggle", "click ShadowsToggle", "click EndlessButton");
+        play.Do("wait 2");
+        Assert.Equal(LightShadows.None, UnityEngine.Object.FindObjectOfType<Light>().shadows);
+        play.Do("click MuteToggle", "click ShadowsToggle", "click EndlessButton");
         Assert.True(Game.userData.mute);
         Assert.True(Game.userData.useShadows);
         Assert.Equal(LightShadows.Hard, UnityEngine.Object.FindObjectOfType<Light>().shadows);
@@ -152,6 +155,7 @@ public class RunTests
         int coins = Game.coins;
         play.Do("wait 1", "click PlayButton", "wait 1");
         Assert.Equal(3, Game.score);
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<Coin>(), c => c.mesh.localEulerAngles.z > 0f);
         Autoplay(play, () => Game.score < 3);
         Assert.Equal(2, Game.score);
         int jumps = Autoplay(play, () => Game.userData.currentLevel == 4);
@@ -223,6 +227,7 @@ public class RunTests
         play.Do("wait 0.6");
         Assert.Equal(1f, Time.timeScale);
         Assert.NotEqual(at, p.position);
+        Assert.True(Game.UI.playScreen.pauseButton.gameObject.activeSelf);
         // The app goes to the background: paused, and it stays paused when it comes back.
         play.Do("pause");
         Assert.Equal(0f, Time.timeScale);

@@ -1,6 +1,7 @@
 // Stand-in for Unity's Mobile Notifications package for Android (Unity.Notifications.Android):
 // only what LocalNotification calls. Notifications are scheduled and cancelled in a list, and each
-// step is printed, a scheduled one with its message and when it would fire.
+// step is printed, a scheduled one with its message and when it would fire; one sent to a channel
+// that is not registered is dropped.
 using System;
 using System.Collections.Generic;
 
@@ -32,9 +33,11 @@ namespace Unity.Notifications.Android
     public static class AndroidNotificationCenter
     {
         static readonly List<AndroidNotification> scheduled = new List<AndroidNotification>();
+        static readonly HashSet<string> channels = new HashSet<string>();
 
         public static void RegisterNotificationChannel(AndroidNotificationChannel channel)
         {
+            channels.Add(channel.Id);
             Console.Out.WriteLine("[Notification] channel " + channel.Id + " (" + channel.Name + ") registered");
         }
 
@@ -44,9 +47,15 @@ namespace Unity.Notifications.Android
             scheduled.Clear();
         }
 
-        /// <summary>Returns the notification's id, as the package does.</summary>
+        /// <summary>Returns the notification's id, as the package does; as on Android, one sent to a
+        /// channel that is not registered is dropped.</summary>
         public static int SendNotification(AndroidNotification notification, string channelId)
         {
+            if (!channels.Contains(channelId))
+            {
+                Console.Out.WriteLine("[Notification] dropped: channel " + channelId + " is not registered");
+                return -1;
+            }
             scheduled.Add(notification);
             Console.Out.WriteLine(string.Format("[Notification] {0} \"{1}\": \"{2}\" at {3:yyyy-MM-dd HH:mm:ss} (in {4:0} s)",
                 channelId, notification.Title, notification.Text, notification.FireTime, (notification.FireTime - DateTime.Now).TotalSeconds));

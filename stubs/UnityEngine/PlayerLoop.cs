@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine (Unity's engine, not rebuilt here): Unity's part of running the scripts. PlayerLoop
-// (scene loading, the frame: FixedUpdate and physics, Start, Update, Invoke, coroutines, LateUpdate, end of
-// frame; lifecycle messages by name), the yield instructions, Time and Debug.
+// (scene loading, the frame: FixedUpdate and physics, Start, Update, Invoke, coroutines, LateUpdate, culling,
+// end of frame; lifecycle messages by name), the yield instructions, Time and Debug.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -35,6 +35,7 @@ namespace UnityEngine
         internal static readonly List<Invocation> invokes = new List<Invocation>();
         static readonly List<Routine> s_routines = new List<Routine>();
         static readonly Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
+        static readonly HashSet<Renderer> s_seen = new HashSet<Renderer>();
         static bool s_loading;
         static float s_fixedTime;
 
@@ -50,6 +51,7 @@ namespace UnityEngine
             destroyQueue.Clear();
             invokes.Clear();
             s_routines.Clear();
+            s_seen.Clear();
             s_loading = false;
             s_fixedTime = 0f;
             Time.Reset();
@@ -167,6 +169,7 @@ namespace UnityEngine
             RunInvokes();
             RunRoutines(false);
             Each(mb => mb.started, mb => Message(mb, "LateUpdate"));
+            Cull();
             UI.Graphic.UpdateFades();
             UI.GridLayoutGroup.LayoutAll();
             RunRoutines(true);
@@ -183,6 +186,23 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 if (mb && mb.awoken && mb.isActiveAndEnabled && when(mb)) run(mb);
+        }
+
+        // The camera's culling: every renderer on an active object counts as seen. Its object's scripts get
+        // OnBecameVisible when it comes into sight and OnBecameInvisible when its object goes inactive.
+        static void Cull()
+        {
+            var changed = new List<(GameObject, bool)>();
+            foreach (GameObject go in gameObjects)
+                foreach (Component c in go.components)
+                {
+                    if (!(c is Renderer r) || go.activeInHierarchy == s_seen.Contains(r)) continue;
+                    if (go.activeInHierarchy) s_seen.Add(r); else s_seen.Remove(r);
+                    changed.Add((go, go.activeInHierarchy));
+                }
+            foreach ((GameObject go, bool seen) in changed)
+                foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+                    Message(mb, seen ? "OnBecameVisible" : "OnBecameInvisible");
         }
 
         static void DestroyNow(Object o)
