@@ -56,7 +56,7 @@ public static class Program
             }
         }
         // Without --data every run starts as a fresh install.
-        data = data ?? Directory.CreateTempSubdirectory("colortrail-").FullName;
+        data = data ?? Directory.CreateTempSubdirectory("game-").FullName;
         Directory.CreateDirectory(data);
 
         PlayerLoop.Reset();

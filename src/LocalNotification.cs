@@ -28,7 +28,7 @@ public class LocalNotification : MonoBehaviour {
         Init();
         AndroidNotificationCenter.CancelAllScheduledNotifications();
         AndroidNotification notification = new AndroidNotification();
-        notification.Title = "Color Trail";
+        notification.Title = "Daily reward";
         notification.Text = msg;
         notification.FireTime = System.DateTime.Now.AddSeconds(seconds);
         AndroidNotificationCenter.SendNotification(notification, CHANNEL_ID);

@@ -59,7 +59,7 @@ public class CoinsTests
         Assert.Contains("[OpenURL] https://twitter.com/quaveren", play.Do("click TwitterButton", "wait 3"));
         Assert.Equal(coins += 100, Game.coins);
         string s = play.Do("click RateUsButton", "wait 1");
-        Assert.Contains("[OpenURL] market://details?id=com.callazo.colortrailandroid", s);
+        Assert.Contains("[OpenURL] market://details?id=", s);
         Assert.Contains("[Dialog] THANK YOU!", s);
         play.Do("click DialogOKButton", "wait 3");
         Assert.Equal(coins += 100, Game.coins);

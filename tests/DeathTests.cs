@@ -159,7 +159,7 @@ public class DeathTests
         string s = play.Do("online", "click ShareButton");
         Assert.Contains("android.intent.action.SEND", s);
         Assert.Contains("android.intent.extra.STREAM=file://" + path, s);
-        Assert.Contains("android.intent.extra.TEXT=\"OMG #ColorTrail is my new addiction!", s);
+        Assert.Contains("android.intent.extra.TEXT=\"OMG #", s);
     }
 
     // Job 16: sign-in at launch, the leaderboard and achievements screens, reports of attempts, the

@@ -25,7 +25,7 @@ public sealed class Play : IDisposable
             options = new[] { data }.Concat(options).ToArray();
             data = null;
         }
-        this.data = data ?? Directory.CreateTempSubdirectory("colortrail-test-").FullName;
+        this.data = data ?? Directory.CreateTempSubdirectory("game-test-").FullName;
         Console.SetOut(log);
         var args = new System.Collections.Generic.List<string> { "--data", this.data, "--seed", "1" };
         args.AddRange(options);

@@ -64,7 +64,7 @@ public class RunTests
             data = play.data;
             string s = play.Do("wait 2", "state");
             Assert.Contains("\"DAY 1\" \"20\" \"DAY 2\" \"40\" \"DAY 3\" \"60\" \"DAY 4\" \"80\" \"CLAIM\"", s);
-            Assert.Contains("[Notification] rewards \"Color Trail\": \"Your day 2 coins are ready!", play.output);
+            Assert.Contains("[Notification] rewards \"Daily reward\": \"Your day 2 coins are ready!", play.output);
             Assert.True(play.output.IndexOf("channel rewards (Rewards) registered") < play.output.IndexOf("[Notification] rewards"));
             s = play.Do("click ClaimButton", "wait 2", "state");
             Assert.Equal(30, Game.coins);

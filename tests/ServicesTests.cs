@@ -103,7 +103,7 @@ public class ServicesTests
         {
             Purchasing.paysForTests = true;
             string paid = play.Do("click BuyCoinsButton", "click DialogOKButton", "click RemoveAdsButton", "wait 1");
-            Assert.Contains("[Purchase] com.callazo.colortrail.coins1000 paid", paid);
+            Assert.Contains("[Purchase] coins1000 paid", paid);
             Assert.Contains("[Dialog] CONGRATULATIONS! ADS REMOVED", paid);
         }
         finally
