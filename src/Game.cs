@@ -728,8 +728,8 @@ public class Game : MonoBehaviour
 
     public static bool IsShapeLocked(int index)
     {
-        // True when the shape is locked; the stored flag is true when it is unlocked.
-        return !userData.shapesLockData[index];
+        // Returns the stored unlock flag, which is true when the shape is unlocked.
+        return userData.shapesLockData[index];
     }
 
     public static void ScoreNewRecord(int record)
