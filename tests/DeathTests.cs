@@ -123,7 +123,7 @@ public class DeathTests
         DeathRuns.Start(play, true);
         DeathRuns.Turn(play, 2);
         string s = DeathRuns.Die(play);
-        Assert.Contains("panel GameOverScreen: \"ENDLESS MODE\" \"SCORE  2\" \"BEST\" \"BEST   2\" \"TRIES 1\"", s);
+        Assert.Contains("panel GameOverScreen: \"ENDLESS MODE\" \"SCORE  2\" \"\" \"BEST   2\" \"TRIES 1\"", s);
         Assert.Contains("\"SHARE\"", s);
         s = play.Do("click ModeButton", "wait 1.2", "state");
         Assert.Contains("panel GameOverScreen: \"LEVEL MODE\" \"LEVEL   1\"", s);

@@ -11,7 +11,6 @@ public static class AppLovin
     /// <summary>Test switch: when false, loads do not fill (the fail event is sent instead).</summary>
     public static bool fill = true;
 
-    static string s_sdkKey;
     static bool s_initialized;
     static string s_listener;
     static bool s_interstitialLoaded;
@@ -19,7 +18,6 @@ public static class AppLovin
 
     public static void SetSdkKey(string sdkKey)
     {
-        s_sdkKey = sdkKey;
     }
 
     public static void InitializeSdk()

@@ -15,7 +15,6 @@ namespace AudienceNetwork
         public static bool fill = true;
 
         string m_placementId;
-        GameObject m_gameObject;
         bool m_loaded;
 
         public FBInterstitialAdBridgeCallback InterstitialAdDidLoad { get; set; }
@@ -31,7 +30,6 @@ namespace AudienceNetwork
 
         public void Register(GameObject gameObject)
         {
-            m_gameObject = gameObject;
         }
 
         public void LoadAd()
@@ -66,7 +64,6 @@ namespace AudienceNetwork
         public void Dispose()
         {
             m_loaded = false;
-            m_gameObject = null;
         }
     }
 }

@@ -12,11 +12,8 @@ namespace GoogleMobileAds.Api
         /// <summary>Test switch: when false, loads do not fill.</summary>
         public static bool fill = true;
 
-        public static string AppId { get; private set; }
-
         public static void Initialize(string appId)
         {
-            AppId = appId;
         }
 
         internal static bool Load(string kind)

@@ -10,7 +10,6 @@ namespace GooglePlayGames
     public class PlayGamesPlatform : ISocialPlatform
     {
         static PlayGamesPlatform s_instance;
-        PlayGamesClientConfiguration m_configuration;
         PlayGamesLocalUser m_localUser = new PlayGamesLocalUser();
 
         public static bool DebugLogEnabled { get; set; }
@@ -27,7 +26,6 @@ namespace GooglePlayGames
 
         public static void InitializeInstance(PlayGamesClientConfiguration configuration)
         {
-            Instance.m_configuration = configuration;
         }
 
         /// <summary>Makes this platform Social.Active.</summary>

@@ -5,10 +5,6 @@ public class DialogManager
 {
     static DialogManager s_instance;
 
-    string m_decide = "Yes";
-    string m_cancel = "No";
-    string m_close = "Close";
-
     public static DialogManager Instance
     {
         get
@@ -19,12 +15,9 @@ public class DialogManager
         }
     }
 
-    /// <summary>The button labels of the next dialogs.</summary>
+    /// <summary>The button labels of the next dialogs; a printed dialog shows none.</summary>
     public void SetLabel(string decide, string cancel, string close)
     {
-        m_decide = decide;
-        m_cancel = cancel;
-        m_close = close;
     }
 
     /// <summary>A one-button dialog; answered with its button.</summary>

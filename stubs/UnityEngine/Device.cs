@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine (Unity's engine, not rebuilt here): the device. Input as the host sets it (one
-// finger with phases, the mouse, keys, axes), Screen (a phone), Application (an Android player), LayerMask
+// finger with phases, the mouse, keys; no axes), Screen (a phone), Application (an Android player), LayerMask
 // (the scene's layer table), Handheld and the Android Java bridge (startActivity prints the intent).
 using System.Collections.Generic;
 using System.IO;
@@ -19,7 +19,6 @@ namespace UnityEngine
     {
         static readonly List<Touch> s_touches = new List<Touch>();
         static readonly HashSet<KeyCode> s_keysDown = new HashSet<KeyCode>();
-        static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
         static bool s_mouse, s_mouseDown, s_mouseUp;
 
         public static int touchCount => s_touches.Count;
@@ -28,7 +27,7 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => button == 0 && s_mouseDown;
         public static bool GetMouseButtonUp(int button) => button == 0 && s_mouseUp;
         public static bool GetKeyDown(KeyCode key) => s_keysDown.Contains(key);
-        public static float GetAxisRaw(string axisName) => s_axes.TryGetValue(axisName, out float v) ? v : 0f;
+        public static float GetAxisRaw(string axisName) => 0f;
 
         // Host: one finger (fingerId 0). Down starts it (Began) or moves it (Moved/Stationary); up ends it (Ended).
         public static void SetTouch(bool down, Vector2 position)
@@ -56,7 +55,6 @@ namespace UnityEngine
         }
 
         public static void PressKey(KeyCode key) => s_keysDown.Add(key);
-        public static void SetAxis(string name, float value) => s_axes[name] = value;
 
         // After a frame: Began/Moved become Stationary, Ended is gone; the one-frame flags clear.
         internal static void EndFrame()
@@ -72,7 +70,6 @@ namespace UnityEngine
         {
             s_touches.Clear();
             s_keysDown.Clear();
-            s_axes.Clear();
             s_mouse = s_mouseDown = s_mouseUp = false;
             mousePosition = Vector3.zero;
         }

@@ -139,30 +139,19 @@ namespace UnityEngine
     public class Joint : Component
     {
         public Rigidbody connectedBody { get; set; }
-        public Vector3 axis { get; set; } = Vector3.right;
     }
 
     public class HingeJoint : Joint
     {
         public JointLimits limits { get; set; }
         public JointMotor motor { get; set; }
-        public bool useMotor { get; set; }
     }
 
     public class FixedJoint : Joint { }
 
     [System.Serializable]
-    public struct JointLimits
-    {
-        public float min { get; set; }
-        public float max { get; set; }
-    }
+    public struct JointLimits { }
 
     [System.Serializable]
-    public struct JointMotor
-    {
-        public float targetVelocity { get; set; }
-        public float force { get; set; }
-        public bool freeSpin { get; set; }
-    }
+    public struct JointMotor { }
 }

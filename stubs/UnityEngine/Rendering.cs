@@ -35,7 +35,6 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly Dictionary<string, Color> m_colors = new Dictionary<string, Color>();
-        readonly Dictionary<string, float> m_floats = new Dictionary<string, float>();
 
         public Color color
         {
@@ -43,7 +42,7 @@ namespace UnityEngine
             set { m_colors["_Color"] = value; }
         }
         public void SetColor(string name, Color value) => m_colors[name] = value;
-        public void SetFloat(string name, float value) => m_floats[name] = value;
+        public void SetFloat(string name, float value) { }
     }
 
     public class Mesh : Object
