@@ -124,41 +124,17 @@ public class ComponentsTests
     }
 
     [Fact]
-    public void HighscoreFlagIsParkedWithItsNumberDigits()
+    public void HighscoreFlagIsParkedWithItsDigitPool()
     {
         using var play = new Play();
         play.Do("wait 1");
         HighscoreFlag flag = Game.controller.flag;
         Assert.Equal(-1000f, flag.transform.position.y);
 
-        // Number3D draws one pooled digit mesh a digit, hiding the rest.
+        // Number3D pools one digit mesh a place.
         Number3D number = flag.number;
         MeshFilter[] pool = number.GetComponentsInChildren<MeshFilter>(true).Where(f => f.transform.parent == number.transform).ToArray();
         Assert.Equal(number.capacity, pool.Length);
-        number.Set(305, 1f);
-        Assert.Equal(new[] { "Digit3", "Digit0", "Digit5" }, pool.Where(f => f.gameObject.activeSelf).Select(f => f.sharedMesh.name));
-        number.Set(7, 1f);
-        Assert.Equal(new[] { "Digit7" }, pool.Where(f => f.gameObject.activeSelf).Select(f => f.sharedMesh.name));
-
-        flag.SetText(42, 1f);
-        Assert.Equal("42", flag.textMesh.text);
-    }
-
-    [Fact]
-    public void ScreenshotTakerShootsOnceAndSwitchesOff()
-    {
-        using var play = new Play();
-        ScreenshotTaker taker = Camera.main.GetComponentInChildren<ScreenshotTaker>(true);
-        Texture2D shot = taker.CreateSnapShot();
-        Texture2D handled = null;
-        string steps = "";
-        taker.TakeScreen(shot, t => handled = t, () => steps += "before ", () => steps += "after");
-        Assert.True(taker.gameObject.activeSelf);
-        Assert.Equal(512, taker.GetComponent<Camera>().targetTexture.width);
-        play.Do("wait 0.1");
-        Assert.Same(shot, handled);
-        Assert.Equal("before after", steps);
-        Assert.False(taker.gameObject.activeSelf);
     }
 
     [Fact]

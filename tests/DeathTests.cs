@@ -27,19 +27,28 @@ static class DeathRuns
             s = play.Do("wait 0.5", "state");
         return s;
     }
+
+    // A first endless run that ends at score 0 (no continue), on the game over screen; returns the state.
+    public static string GameOver(Play play)
+    {
+        Start(play, true);
+        return Die(play);
+    }
 }
 
 public class DeathTests
 {
-    // Job 7: a death at score 3 offers the continue; the video resurrects with a 3-2-1 countdown and
-    // the run goes on (the continue timer does not end it later).
+    // Job 7: a death at score 3 offers the continue. The video resurrects with a 3-2-1 countdown and
+    // the run goes on (the continue timer does not end it later); the second death of the run goes
+    // straight to game over. The next run continues for 20 coins; with fewer coins the pay button is
+    // not offered, and the timer running out ends the run.
     [Fact]
-    public void WatchingAVideoResurrectsWithACountdown()
+    public void ContinueByVideoOrCoinsOnceARunElseTheRunEnds()
     {
         using var play = new Play();
         DeathRuns.Start(play, true);
         DeathRuns.Turn(play, 3);
-        Assert.Contains("panel ContinueMenu: \"CONTINUE?\"", DeathRuns.Die(play));
+        Assert.Contains("panel ContinueMenu: \"CONTINUE?\" \"3\" \"WATCH VIDEO\" \"20\"", DeathRuns.Die(play));
         string s = play.Do("click WatchVideoButton", "state");
         Assert.Contains("[Ad] AdMob rewarded ad", s);
         Assert.DoesNotContain("panel ContinueMenu", s);
@@ -53,66 +62,43 @@ public class DeathTests
         Assert.False(Game.controller.player.dead);
         DeathRuns.Turn(play, 2);
         Assert.Equal(5, Game.score);
-        Assert.DoesNotContain("panel GameOverScreen", play.Do("state"));
         Assert.Equal(0, Game.userData.endlessAttemptsCount);
-    }
+        Assert.Contains("panel GameOverScreen: \"ENDLESS MODE\" \"SCORE  5\"", DeathRuns.Die(play));
+        Assert.Equal(1, Game.userData.endlessAttemptsCount);
 
-    // Rule: continuing costs 20 coins (shown on the button) and resurrects.
-    [Fact]
-    public void PayingTwentyCoinsContinues()
-    {
-        using var play = new Play();
-        DeathRuns.Start(play, true);
+        play.Do("click GameOverPlayButton", "wait 1");
         DeathRuns.Turn(play, 3);
-        Assert.Contains("panel ContinueMenu: \"CONTINUE?\" \"3\" \"WATCH VIDEO\" \"20\"", DeathRuns.Die(play));
+        DeathRuns.Die(play);
         int coins = Game.coins;
         play.Do("click PayCoinsButton", "wait 2.5");
         Assert.Equal(coins - 20, Game.coins);
         Assert.False(Game.controller.player.dead);
         Assert.DoesNotContain("panel ContinueMenu", play.Do("state"));
-        Assert.Equal(0, Game.userData.endlessAttemptsCount);
-    }
+        DeathRuns.Die(play);
 
-    // Rule: "no thanks", or the 3-second timer running out, ends the run with the game over screen.
-    [Theory]
-    [InlineData("click NoThanksButton")]
-    [InlineData("wait 3.2")]
-    public void CancelOrTimerEndsTheRun(string command)
-    {
-        using var play = new Play();
-        DeathRuns.Start(play, true);
+        play.Do("click GameOverPlayButton", "wait 1");
         DeathRuns.Turn(play, 3);
-        Assert.Contains("panel ContinueMenu: \"CONTINUE?\" \"3\"", DeathRuns.Die(play));
+        Game.coins = 10;
+        Assert.Contains("panel ContinueMenu: \"CONTINUE?\" \"3\" \"WATCH VIDEO\" \"NO THANKS\"", DeathRuns.Die(play));
+        int few = Game.coins;
         Assert.Contains("panel ContinueMenu: \"CONTINUE?\" \"1\"", play.Do("wait 2.2", "state"));
-        string s = play.Do(command, "wait 1", "state");
+        s = play.Do("wait 2", "state");
         Assert.DoesNotContain("panel ContinueMenu", s);
         Assert.Contains("panel GameOverScreen: \"ENDLESS MODE\" \"SCORE  3\"", s);
-        Assert.Equal(1, Game.userData.endlessAttemptsCount);
+        Assert.Equal(few, Game.coins);
+        Assert.Equal(3, Game.userData.endlessAttemptsCount);
     }
 
-    // Rule (Game.KillPlayer): one continue a run, offered in endless mode from score 3, in level
-    // mode from level 4 after 3 turns.
-    [Theory]
-    [InlineData(true, 1, 2, false)]
-    [InlineData(true, 1, 3, true)]
-    [InlineData(false, 5, 2, false)]
-    [InlineData(false, 5, 3, true)]
-    public void ContinueIsOfferedAfterThreeTurns(bool endless, int level, int turns, bool offered)
+    // Rule (Game.KillPlayer): in level mode the continue is offered from level 4 after 3 turns.
+    [Fact]
+    public void LevelModeOffersTheContinueAfterThreeTurns()
     {
         using var play = new Play();
-        Game.userData.currentLevel = level;
+        Game.userData.currentLevel = 5;
         Game.userData.completedTutorial = true;
-        DeathRuns.Start(play, endless);
-        DeathRuns.Turn(play, turns);
-        string s = DeathRuns.Die(play);
-        Assert.Equal(offered, s.Contains("panel ContinueMenu"));
-        Assert.Equal(!offered, s.Contains("panel GameOverScreen"));
-        if (offered)
-        {
-            // The second death of the run goes straight to game over.
-            play.Do("click PayCoinsButton", "wait 2.5");
-            Assert.Contains("panel GameOverScreen", DeathRuns.Die(play));
-        }
+        DeathRuns.Start(play, false);
+        DeathRuns.Turn(play, 3);
+        Assert.Contains("panel ContinueMenu", DeathRuns.Die(play));
     }
 
     // Job 8: the game over screen's texts follow the mode; mode switch, settings and back, play again.

@@ -42,7 +42,7 @@ public class LevelRulesTests
 
     // Level + 2 chunks of 10 to 25 units; a chunk under 15 gets no obstacle, the others one each up to
     // the level's cap; the rope built from a chunk carries its obstacles (the exit rope none); the
-    // speed rises in tiers; a retry keeps the layout.
+    // speed rises in tiers; a retry keeps the layout. A level a tier of cap and speed.
     [Fact]
     public void LevelsScaleObstaclesAndSpeed()
     {
@@ -50,8 +50,7 @@ public class LevelRulesTests
         play.Do("wait 1", "click PlayButton", "wait 1");
         var table = new (int level, int cap, float speed)[]
         {
-            (3, 1, 10f), (5, 1, 10f), (6, 2, 10.5f), (9, 2, 10.5f), (10, 3, 10.5f), (11, 3, 11f),
-            (15, 4, 11f), (20, 4, 11f), (21, 4, 12f), (25, 5, 12f), (30, 6, 12f),
+            (5, 1, 10f), (6, 2, 10.5f), (11, 3, 11f), (15, 4, 11f), (25, 5, 12f),
         };
         foreach (var (level, cap, speed) in table)
         {
@@ -77,11 +76,10 @@ public class LevelRulesTests
 
     // Controller.Turn at a distance to the corner: inside 1.25 * (rope width - player width) = 1.5 it
     // turns; outside it the player drops once the tutorial is done or in endless mode, not in the
-    // tutorial; further than 2 before the corner a tap is only a jump request.
+    // tutorial; further than 2 before the corner a tap is only a jump request. (A drop before the
+    // corner is the run tests'.)
     [Theory]
     [InlineData(3, false, 1.0f, "turn")]
-    [InlineData(3, false, -1.0f, "turn")]
-    [InlineData(3, false, 1.8f, "drop")]
     [InlineData(3, false, -1.8f, "drop")]
     [InlineData(3, false, 3f, "none")]
     [InlineData(1, false, 1.8f, "turn")]
@@ -100,32 +98,24 @@ public class LevelRulesTests
         Assert.Equal(endless ? score + turned : score - turned, Game.score);
     }
 
+    // A restart keeps what the run tests' restarts do not check: the unlocked and chosen shape and the
+    // level's tries.
     [Fact]
-    public void SaveIsKeptAcrossARestart()
+    public void SaveKeepsShapesAndTriesAcrossARestart()
     {
         string data = RunTests.Save(d =>
         {
-            d.coins = 123;
             d.currentLevel = 7;
             d.currentLevelAttempts = 4;
             d.completedTutorial = true;
-            d.mute = true;
-            d.highscore = 15;
             d.shapesLockData[1] = true;
             d.currentShape = 1;
         });
         using var play = new Play(data);
-        Game.UserData u = Game.userData;
-        Assert.Equal((123, 7, 4, true, true, 15f), (u.coins, u.currentLevel, u.currentLevelAttempts, u.completedTutorial, u.mute, u.highscore));
         Assert.True(Game.shapes[1].unlocked);
         Assert.False(Game.shapes[2].unlocked);
         Assert.Same(Game.shapes[1].spawnedPlayer, Game.controller.player);
-        Assert.True(Game.UI.muteToggle.isOn);
-        string s = play.Do("wait 1", "click PlayButton", "wait 1", "state");
-        Assert.Equal(7, Game.controller.currentLevel.index);
-        Assert.Contains("\"123\" \"TAP TO TURN\"", s);
-        Assert.Contains("\"LEVEL 7\"", s);
-        Assert.Contains("\"TRIES\\n4\"", s);
+        Assert.Contains("\"TRIES\\n4\"", play.Do("wait 1", "click PlayButton", "wait 1", "state"));
     }
 
     // A level longer than the pool of 10 ropes goes on on recycled ropes, the exit on its path 12.

@@ -89,11 +89,9 @@ public class RunTests
         using (var restarted = new Play(data)) Assert.Equal(70, Game.coins);
     }
 
-    [Theory]
-    [InlineData("PlayButton", true)]
-    [InlineData("LevelModeButton", false)]
-    [InlineData("EndlessModeButton", true)]
-    public void StartMenuTogglesAndButtonsStartTheRun(string button, bool endless)
+    // The mute, shadows and endless toggles are kept; play starts the run in the chosen mode.
+    [Fact]
+    public void StartMenuTogglesAreKeptAndPlayStartsTheRun()
     {
         using var play = new Play();
         play.Do("wait 2");
@@ -104,11 +102,11 @@ public class RunTests
         Assert.Equal(LightShadows.Hard, UnityEngine.Object.FindObjectOfType<Light>().shadows);
         Assert.Contains("\"ENDLESS MODE\"", play.Do("wait 1", "state"));
         Assert.True(Game.userData.endlessMode);
-        string s = play.Do("click " + button, "wait 1", "state");
+        string s = play.Do("click PlayButton", "wait 1", "state");
         Assert.DoesNotContain("panel StartPanel", s);
         Assert.Contains("panel PlayScreen", s);
-        Assert.Equal(endless, Game.userData.endlessMode);
-        Assert.Equal(endless ? 0 : 1, Game.score);
+        Assert.True(Game.userData.endlessMode);
+        Assert.Equal(0, Game.score);
         Assert.False(Game.controller.isShowingIntro);
         Assert.True(Game.controller.active);
         float x = Game.controller.player.cachedTransform.localPosition.x;
@@ -117,6 +115,21 @@ public class RunTests
         using var restarted = new Play(play.data);
         Assert.True(Game.UI.muteToggle.isOn);
         Assert.True(Game.UI.shadowsToggle.isOn);
+        Assert.Equal(LightShadows.Hard, UnityEngine.Object.FindObjectOfType<Light>().shadows);
+    }
+
+    // The level and endless buttons each switch from the other mode and start the run.
+    [Theory]
+    [InlineData("LevelModeButton", false)]
+    [InlineData("EndlessModeButton", true)]
+    public void ModeButtonsSwitchTheModeAndStartTheRun(string button, bool endless)
+    {
+        using var play = new Play(Save(d => d.endlessMode = !endless));
+        string s = play.Do("wait 2", "click " + button, "wait 1", "state");
+        Assert.Contains("panel PlayScreen", s);
+        Assert.Equal(endless, Game.userData.endlessMode);
+        Assert.Equal(endless ? 0 : 1, Game.score);
+        Assert.True(Game.controller.active);
     }
 
     [Fact]

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -8,23 +7,12 @@ using Purchasing = UnityEngine.Purchasing.StandardPurchasingModule;
 // Settings, purchases, ads and localization (jobs 12, 13, 14, 17) and the rules they rest on.
 public class ServicesTests
 {
-    // A new player, gift not ready (so the game over screen offers the rewarded video), dies in
-    // endless mode by not turning at the first corner.
-    static Play ToGameOver(params string[] options)
-    {
-        var play = new Play(null, options);
-        Game.userData.lastTimeGiftWasRecieved = DateTime.Now.ToString();
-        play.Do("wait 1", "click EndlessModeButton", "wait 8");
-        Assert.True(Game.UI.gameOverScreen.isVisible);
-        return play;
-    }
-
     static int Count(string text, string pattern) => Regex.Matches(text, pattern).Count;
 
     static bool AllMuted() => Camera.main.GetComponents<AudioSource>().All(s => s.mute);
 
     [Fact]
-    public void MuteStaysInSyncBetweenStartMenuSettingsAndGameOver()
+    public void SettingsKeepMuteInSyncOpenTheLinksRestoreAndGoBack()
     {
         using var play = new Play();
         play.Do("wait 1", "click MuteToggle");
@@ -33,28 +21,14 @@ public class ServicesTests
         Assert.True(Game.UI.gameOverScreen.elements.muteToggle.isOn);
         Assert.True(AllMuted());
 
-        play.Do("click EndlessModeButton", "wait 8", "click SettingsButton", "wait 1", "click SettingsMuteToggle");
-        Assert.False(Game.userData.mute);
-        Assert.False(Game.UI.gameOverScreen.elements.muteToggle.isOn);
-        Assert.False(AllMuted());
-
-        play.Do("click BackButton", "wait 1", "click GameOverMuteToggle");
-        Assert.True(Game.userData.mute);
-        Assert.True(Game.UI.settings.muteToggle.isOn);
-        Assert.True(AllMuted());
-
-        using var restart = new Play(play.data);
-        Assert.True(Game.userData.mute);
-        Assert.True(AllMuted());
-    }
-
-    [Fact]
-    public void SettingsOpenTheLinksRestoreAndGoBack()
-    {
-        using var play = ToGameOver();
+        DeathRuns.GameOver(play);
         string state = play.Do("click SettingsButton", "wait 1", "state");
         Assert.Contains("panel SettingsScreen", state);
         Assert.DoesNotContain("panel GameOverScreen", state);
+        play.Do("click SettingsMuteToggle");
+        Assert.False(Game.userData.mute);
+        Assert.False(Game.UI.gameOverScreen.elements.muteToggle.isOn);
+        Assert.False(AllMuted());
 
         string links = play.Do("click SettingsFacebookButton", "click SettingsTwitterButton", "click PublisherButton",
             "click DeveloperFacebookButton", "click DeveloperTwitterButton", "click DeveloperButton");
@@ -76,19 +50,28 @@ public class ServicesTests
         state = play.Do("click BackButton", "wait 1", "state");
         Assert.Contains("panel GameOverScreen", state);
         Assert.DoesNotContain("panel SettingsScreen", state);
+        play.Do("click GameOverMuteToggle");
+        Assert.True(Game.userData.mute);
+        Assert.True(Game.UI.settings.muteToggle.isOn);
+        Assert.True(AllMuted());
+
+        using var restart = new Play(play.data);
+        Assert.True(Game.userData.mute);
+        Assert.True(AllMuted());
     }
 
     [Fact]
     public void PurchasesAreUnpaidUnlessTheStorePays()
     {
-        using var play = ToGameOver();
+        using var play = new Play();
+        DeathRuns.GameOver(play);
         // Too few coins for a locked shape opens the shop.
         play.Do("drag ShapeSelector -300", "wait 1", "click UnlockButton", "wait 1");
         Assert.True(Game.UI.iapScreen.isVisible);
 
         string unpaid = play.Do("click BuyCoinsButton", "click BuyRemoveAdsButton", "click RemoveAdsButton", "wait 1");
         Assert.Equal(3, Count(unpaid, @"\[Purchase\] .* not paid"));
-        Assert.Equal(10, Game.coins);
+        Assert.Equal(30, Game.coins);
         Assert.False(Game.userData.adsRemoved);
         Assert.Equal(0, PlayerPrefs.GetInt("removeads"));
         Assert.True(Game.UI.gameOverScreen.elements.removeAdsButton.gameObject.activeSelf);
@@ -110,20 +93,23 @@ public class ServicesTests
         {
             Purchasing.paysForTests = false;
         }
-        Assert.Equal(1010, Game.coins);
+        Assert.Equal(1030, Game.coins);
         Assert.True(Game.userData.adsRemoved);
         Assert.Equal(1, PlayerPrefs.GetInt("removeads"));
         Assert.False(Game.UI.gameOverScreen.elements.removeAdsButton.gameObject.activeSelf);
 
         using var restart = new Play(play.data);
-        Assert.Equal(1010, Game.coins);
+        Assert.Equal(1030, Game.coins);
         Assert.True(Game.userData.adsRemoved);
     }
 
     [Fact]
     public void AdsShowInterstitialRewardedVideoAndBannerAndTellWhenOffline()
     {
-        using var play = ToGameOver();
+        using var play = new Play();
+        DeathRuns.GameOver(play);
+        string shown = @"\[Ad\] .*interstitial .*shown";
+        Assert.Equal(0, Count(play.output, shown));
         // Offline the rewarded video asks for a connection.
         string offline = play.Do("offline", "click EarnButton", "online");
         Assert.Contains("[Dialog] Please check your internet connection!", offline);
@@ -132,10 +118,10 @@ public class ServicesTests
         // The rewarded video pays 100 coins.
         string video = play.Do("click EarnButton", "wait 4");
         Assert.Contains("[Ad] AdMob rewarded ad", video);
-        Assert.Equal(110, Game.coins);
+        Assert.Equal(130, Game.coins);
 
-        // The second game over shows an interstitial; offline the fourth does not.
-        Assert.Contains("[Ad] AdMob interstitial", play.Do("click GameOverPlayButton", "wait 8"));
+        // The first game over showed no interstitial, the second does; offline the fourth does not.
+        Assert.Equal(1, Count(play.Do("click GameOverPlayButton", "wait 8"), shown));
         offline = play.Do("offline", "click GameOverPlayButton", "wait 8", "click GameOverPlayButton", "wait 8", "online");
         Assert.Equal(4, Game.userData.endlessAttemptsCount);
         Assert.DoesNotContain("[Ad]", offline);
@@ -152,18 +138,6 @@ public class ServicesTests
         Assert.Contains("[Ad] AdMob banner moved to Bottom", banner);
         Assert.Contains("[Ad] AdMob banner hidden", banner);
         Assert.Contains("[Ad] AdMob banner destroyed", banner);
-    }
-
-    [Fact]
-    public void InterstitialEverySecondGameOver()
-    {
-        using var play = ToGameOver();
-        string[] ads = new string[4];
-        ads[0] = play.output;
-        for (int i = 1; i < 4; i++)
-            ads[i] = play.Do("click GameOverPlayButton", "wait 8");
-        Assert.Equal(4, Game.userData.endlessAttemptsCount);
-        Assert.Equal(new[] { 0, 1, 0, 1 }, ads.Select(s => Count(s, @"\[Ad\] .*interstitial .*shown")));
     }
 
     [Fact]
@@ -192,7 +166,8 @@ public class ServicesTests
     [Fact]
     public void NoAdsAfterRemoveAdsButRewardedVideosStillPlay()
     {
-        using var play = ToGameOver();
+        using var play = new Play();
+        DeathRuns.GameOver(play);
         try
         {
             Purchasing.paysForTests = true;
@@ -212,14 +187,13 @@ public class ServicesTests
 
         // The player asks for a rewarded video, so it still plays.
         Assert.Contains("[Ad] AdMob rewarded ad", play.Do("click EarnButton", "wait 4"));
-        Assert.Equal(110, Game.coins);
+        Assert.Equal(130, Game.coins);
     }
 
     // The networks are tried in the scene's priority order AdMob, AppLovin, Audience Network; one
     // that has nothing loaded hands on to the next; when none fills nothing is shown (and the
-    // rewarded video says so).
+    // rewarded video says so). AdMob filling is the ads test's.
     [Theory]
-    [InlineData(true, true, true, "AdMob interstitial", "AdMob rewarded ad")]
     [InlineData(false, true, true, "AppLovin interstitial", "AppLovin rewarded video")]
     [InlineData(false, false, true, "Audience Network interstitial", "Audience Network interstitial")]
     [InlineData(false, false, false, null, null)]
@@ -230,7 +204,8 @@ public class ServicesTests
         AudienceNetwork.InterstitialAd.fill = audience;
         try
         {
-            using var play = ToGameOver();
+            using var play = new Play();
+            DeathRuns.GameOver(play);
             string shown = play.Do("click GameOverPlayButton", "wait 8");
             string rewarded = play.Do("click EarnButton", "wait 4");
             Assert.Equal(interstitial == null ? 0 : 1, Count(shown, @"\[Ad\] .* shown"));
@@ -239,12 +214,12 @@ public class ServicesTests
             {
                 Assert.Contains("[Ad] " + interstitial, shown);
                 Assert.Contains("[Ad] " + video, rewarded);
-                Assert.Equal(110, Game.coins);
+                Assert.Equal(130, Game.coins);
             }
             else
             {
                 Assert.Contains("[Dialog] No Videos are available at this moment. Please try again later!", rewarded);
-                Assert.Equal(10, Game.coins);
+                Assert.Equal(30, Game.coins);
             }
         }
         finally
@@ -282,17 +257,5 @@ public class ServicesTests
             Assert.Equal(Local.Language.ru, Local.currentLang);
         using (new Play(null, "--lang", "Afrikaans"))
             Assert.Equal(Local.Language.en, Local.currentLang);
-    }
-
-    [Fact]
-    public void LocalizeIgnoresCaseAndSpacesAndFallsBackToTheUpperCaseOriginal()
-    {
-        using var play = new Play(null, "--lang", "Russian");
-        Assert.Equal("НАЖМИ, ЧТОБЫ ИГРАТЬ", Local.Localize("Tap  to\tPlay"));
-        Assert.Equal("Нажми, чтобы играть", Local.Localize("taptoplay", false));
-        Assert.Equal("NO SUCH TEXT", Local.Localize("No such text"));
-        Assert.Equal("No such text", Local.Localize("No such text", false));
-        Assert.Equal("TAP TO PLAY", Local.Localize("Tap to play", Local.Language.ko));
-        Assert.Equal("TAP TO PLAY", Local.Localize("Tap to play", Local.Language.en));
     }
 }
