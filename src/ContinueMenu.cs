@@ -67,6 +67,7 @@ public class ContinueMenu : DUIPanel
 
     public void OnPayCompleted()
     {
+        StopAllCoroutines();
         HideWithAnimation();
         Debug.Log("Inside OnVideoWatchedSuccessfully of continue menu");
         Game.Continue();

@@ -1076,8 +1076,10 @@ public class Controller : MonoBehaviour
         if (closestRope >= (int)(ropePoolSize * 0.5f))
         {
             // pathIndex moves forward on every recycle; the paths list holds 1000 entries, which
-            // limits how many recycles a single level can have.
-            var chunk = currentLevel.paths[pathIndex++];
+            // limits how many recycles a single level can have. Endless mode takes its chunks from
+            // GetChunk and never reads the list.
+            var chunk = Game.userData.endlessMode ? new PathChunk() : currentLevel.paths[pathIndex];
+            pathIndex++;
             if (isShowingTutorial)
             {
                 chunk = new PathChunk()

@@ -53,6 +53,11 @@ public class FBAudienceNetworkController : BaseController {
         var placementId = string.Empty;
         // The Android placement id is always used here; the iOS id field is never read.
         placementId = androidInterstitialId;
+        // The ad this one replaces is released, and nothing counts as loaded until the new one is.
+        if (this.interstitialAd != null) {
+            this.interstitialAd.Dispose();
+        }
+        isLoaded = false;
         interstitialAd = new AudienceNetwork.InterstitialAd(placementId);
         // Registers the ad with this game object, so disposing it in OnDestroy ties its lifetime
         // to this component.

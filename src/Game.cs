@@ -20,7 +20,7 @@ public class Game : MonoBehaviour
         /// </summary>
         public int dayPlayedInARow;
         /// <summary>
-        /// Stored with DateTime.ToString in the local culture and read back with DateTime.Parse.
+        /// Stored in the round-trip format ("o"), which DateTime.Parse reads back in any culture.
         /// </summary>
         public string lastTimePlayed;
         public string lastTimeGiftWasRecieved;
@@ -350,8 +350,7 @@ public class Game : MonoBehaviour
         if (lockedShapes.Count > 0)
         {
             var shape = lockedShapes[Random.Range(0, lockedShapes.Count)];
-            UnlockShape(shape);
-            return shape;
+            return UnlockShape(shape);
         }
 
         return null;
@@ -478,7 +477,8 @@ public class Game : MonoBehaviour
 
     public static void Pause()
     {
-        // The event system is turned on while paused so UI input works, and off in Resume.
+        // The event system is turned on while paused so UI input works; Resume sets it back as
+        // StartRun does for the mode.
         instance.eventSystem.gameObject.SetActive(true);
         sound.Mute(true);
         Time.timeScale = 0;
@@ -486,7 +486,7 @@ public class Game : MonoBehaviour
 
     public static void Resume()
     {
-        instance.eventSystem.gameObject.SetActive(false);
+        instance.eventSystem.gameObject.SetActive(!userData.endlessMode);
         // Restores the player's own mute setting, not simply unmuted.
         sound.Mute(userData.mute);
         Time.timeScale = 1;
@@ -551,7 +551,7 @@ public class Game : MonoBehaviour
         if (string.IsNullOrEmpty(m_instance.m_userData.lastTimeGiftWasRecieved))
         {
             // Backdated 7 hours, so a first gift is ready at once under the 6-hour rule.
-            m_instance.m_userData.lastTimeGiftWasRecieved = (DateTime.Now - new TimeSpan(7, 0, 0)).ToString();
+            m_instance.m_userData.lastTimeGiftWasRecieved = (DateTime.Now - new TimeSpan(7, 0, 0)).ToString("o");
         }
 
         // When the number of shapes changes, the array grows or shrinks and shape 0 is always
@@ -574,7 +574,7 @@ public class Game : MonoBehaviour
         // daily bonus
         if (string.IsNullOrEmpty(userData.lastTimePlayed))
         {
-            userData.lastTimePlayed = DateTime.Now.ToString();
+            userData.lastTimePlayed = DateTime.Now.ToString("o");
         }
 
         DateTime lastPlayed = DateTime.Parse(userData.lastTimePlayed);
@@ -626,7 +626,7 @@ public class Game : MonoBehaviour
             string.Format("Your day {0} coins are ready! Enter the game to collect!", 1), 86400);
         }
         // Stamped on every load, so the 24 to 36 hour window is measured from the last launch.
-        userData.lastTimePlayed = DateTime.Now.ToString();
+        userData.lastTimePlayed = DateTime.Now.ToString("o");
         SaveGame();
     }
 

@@ -352,9 +352,8 @@ public class GameOverScreen : DUIPanel
         giftButton.gameObject.SetActive(false);
         yield return null;
 
-        // Stored as local time in the current culture's string format. Whatever parses it must use
-        // the same culture.
-        Game.userData.lastTimeGiftWasRecieved = System.DateTime.Now.ToString();
+        // Stored as local time in the round-trip format, which parses in any culture.
+        Game.userData.lastTimeGiftWasRecieved = System.DateTime.Now.ToString("o");
 
         elements.rewardText.text = watchAdReward.ToString();
         elements.rewardPanel.gameObject.SetActive(true);

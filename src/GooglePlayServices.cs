@@ -41,6 +41,7 @@ public class GooglePlayServices : MonoBehaviour
 
         Social.localUser.Authenticate((bool success) =>
         {
+            OnLoggedIn(success);
             if (success)
             {
             }

@@ -95,15 +95,15 @@ public class RopeBase : PoolSystem.PooledObject<RopeBase>
                 {
                     return o1.localPosition.x.CompareTo(o2.localPosition.x);
                 });
-                float obstacle1Pos = m_childObstacles[0].position.x;
-                float obstacle2Pos = m_childObstacles[1].position.x;
+                float obstacle1Pos = m_childObstacles[0].localPosition.x;
+                float obstacle2Pos = m_childObstacles[1].localPosition.x;
                 float distance = obstacle2Pos - obstacle1Pos;
-                c.Place(this, obstacle1Pos + distance);
+                c.Place(this, (obstacle1Pos + distance * .5f) / length);
                 childCoins.Add(c);
             }
             else if (m_childObstacles.Count == 1)
             {
-                c.Place(this, m_childObstacles[0].localPosition.x + 1f);
+                c.Place(this, (m_childObstacles[0].localPosition.x + 1f) / length);
                 childCoins.Add(c);
             }
             else

@@ -208,12 +208,13 @@ public class WeeklyReward : MonoBehaviour
 
 		// The countdown stops only after the panel has fully faded out.
 		CancelInvoke ();
+		closing = false;
 		gameObject.SetActive (false);
 	}
 
 	public void Close ()
 	{
-		// Once closing is set, later calls return at once. Nothing in this class clears it.
+		// Once closing is set, later calls return at once until the fade-out has finished.
 		if (closing)
 		{
 			return;
@@ -226,7 +227,9 @@ public class WeeklyReward : MonoBehaviour
 
 	public void Reward (int amount)
 	{
-		StartCoroutine (GiftAnimation (amount));
+		// Runs on the game's object, so closing the panel mid-flight still credits every coin and
+		// saves.
+		Game.instance.StartCoroutine (GiftAnimation (amount));
 	}
 
     IEnumerator GiftAnimation(int total = 100)
@@ -234,8 +237,8 @@ public class WeeklyReward : MonoBehaviour
         Game.sound.Play(Game.sound.coinAnimation);
         yield return null;
 
-        // Stored as local time text in the current culture's format.
-        Game.userData.lastTimeGiftWasRecieved = System.DateTime.Now.ToString();
+        // Stored as local time text in the round-trip format, which parses in any culture.
+        Game.userData.lastTimeGiftWasRecieved = System.DateTime.Now.ToString("o");
         
         Vector3 coinStartPoint = transform.position;
         Vector3 coinEndPoint = coinIcon.position;

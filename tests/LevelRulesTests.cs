@@ -74,6 +74,27 @@ public class LevelRulesTests
         Assert.Equal(lengths, Ropes.Select(r => r.length));
     }
 
+    // A coin on a rope with obstacles (RopeBase.PlaceCoin) lies on it: a unit past a single obstacle,
+    // midway between two.
+    [Fact]
+    public void CoinsLiePastOrBetweenTheRopesObstacles()
+    {
+        using var play = new Play();
+        play.Do("wait 1", "click PlayButton", "wait 1");
+        var obstacles = ((HandyUtilities.PoolSystem.Pool<Obstacle>[])RunTests.Field("obstaclePool"))[0];
+        var coins = (HandyUtilities.PoolSystem.Pool<Coin>)RunTests.Field("coinPool");
+        RopeBase rope = Ropes[1];
+        rope.SetLength(20f);
+        rope.PlaceObstacle(obstacles.Pick(), .5f);
+        Coin coin = coins.PickReadyOne();
+        rope.PlaceCoin(coin);
+        Assert.Equal(11f, coin.cachedTransform.localPosition.x, 3);
+        rope.PlaceObstacle(obstacles.Pick(), .25f);
+        coin = coins.PickReadyOne();
+        rope.PlaceCoin(coin);
+        Assert.Equal(7.5f, coin.cachedTransform.localPosition.x, 3);
+    }
+
     // Controller.Turn at a distance to the corner: inside 1.25 * (rope width - player width) = 1.5 it
     // turns; outside it the player drops once the tutorial is done or in endless mode, not in the
     // tutorial; further than 2 before the corner a tap is only a jump request. (A drop before the

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -8,7 +9,7 @@ using Xunit;
 public class RunTests
 {
     // The controller's private state, as its inspector shows it.
-    static object Field(string name) => typeof(Controller)
+    internal static object Field(string name) => typeof(Controller)
         .GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(Game.controller);
     public static float Distance => (float)Field("distance");
     public static RopeBase Rope => ((List<RopeBase>)Field("ropePool"))[(int)Field("closestRope")];
@@ -84,9 +85,15 @@ public class RunTests
         using var next = new Play(data);
         Assert.Contains("Your day 3 coins are ready!", next.output);
         Assert.Contains("\"CLAIM\"", next.Do("wait 2", "state"));
-        next.Do("click ClaimButton", "wait 2");
+        // Closed while the coins still fly: they all land and are saved.
+        next.Do("click ClaimButton", "click RewardCloseButton", "wait 2");
         Assert.Equal(70, Game.coins);
-        using (var restarted = new Play(data)) Assert.Equal(70, Game.coins);
+        // The device's language and region change before the next launch: the saved times still read.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("ar-SA");
+        var restarted = new Play(data);
+        CultureInfo.CurrentCulture = culture;
+        using (restarted) Assert.Equal(70, Game.coins);
     }
 
     // The mute, shadows and endless toggles are kept; play starts the run in the chosen mode.
@@ -141,6 +148,8 @@ public class RunTests
         Assert.Equal(1, Game.score);
         play.Do("tap", "wait 0.5");
         Assert.Equal(1, Game.score);   // the player's own taps do not turn in the tutorial
+        // Paused and resumed at the prompt: after the countdown the prompt still takes the press.
+        play.Do("pause", "resume", "click ResumeButton", "wait 2");
         play.Do("click TutorialButton", "wait 4", "click TapToPlayButton", "wait 2");
         Assert.Equal(2, Game.userData.currentLevel);
         play.Do("click TutorialButton", "wait 2");
@@ -205,6 +214,8 @@ public class RunTests
     {
         using var play = new Play();
         play.Do("wait 2", "click EndlessModeButton", "wait 1");
+        // As after a thousand turns: the path index is past the level's path list, and the run goes on.
+        Game.controller.pathIndex = Game.controller.currentLevel.paths.Count;
         var pool = (List<RopeBase>)Field("ropePool");
         RopeBase first = pool[0];
         Autoplay(play, () => Game.score == 12);
