@@ -118,9 +118,10 @@ public class FBAudienceNetworkController : BaseController {
     }
 
     /// <summary>
-    /// This path reports success even when no ad is loaded and leaves the location unchanged.
+    /// This path reports success even when no ad is loaded.
     /// </summary>
     public override bool ShowStaticInterstitial ( string location ) {
+        this.location = location;
         StartCoroutine(ShowInterstitial());
         return true;
     }

@@ -23,7 +23,8 @@ public class FBLikeButton : MonoBehaviour
     {
         Game.instance.OpenFacebook();
         // The reward comes half a second after the page is opened, so the app has time to hand off
-        // to the browser.
+        // to the browser; a second press within that time replaces the pending reward.
+        CancelInvoke("Reward");
         Invoke("Reward", 0.5f);
     }
 

@@ -504,7 +504,7 @@ public class GameOverScreen : DUIPanel
                 {
                     if (AdHTTPService.SharedInstance().canShowReviewButton())
                     {
-                        StartCoroutine(GiftAnimation(100));
+                        StartGiftAnimation(100);
                     }
                     elements.rateUsButton.gameObject.SetActive(false);
                     rateUsIAPButton.gameObject.SetActive(false);

@@ -127,11 +127,11 @@ public class GooglePlayServices : MonoBehaviour
 
     /// <summary>
     /// Static events outlive this component, so subscribers are dropped when it is destroyed.
-    /// onLoginFailed is not cleared here.
     /// </summary>
     void OnDestroy()
     {
         onSuccessfullyLoggedIn = null;
+        onLoginFailed = null;
         onSignedOut = null;
     }
 }

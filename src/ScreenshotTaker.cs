@@ -21,6 +21,11 @@ public class ScreenshotTaker : MonoBehaviour
 
     }
 
+    void OnDestroy()
+    {
+        RenderTexture.ReleaseTemporary(rt);
+    }
+
 
     public Texture2D CreateSnapShot()
     {

@@ -137,10 +137,10 @@ public class TutorialScreen : DUIPanel {
       fingerT += Time.deltaTime * speed;
       yield return null;
     }
-    isTapping = false;
-    // The animation loops forever at speed 3. isTapping is cleared first so Tap can interrupt the
-    // next cycle.
+    // The animation loops forever at speed 3. isTapping is cleared once the next cycle has started,
+    // so Tap can interrupt it.
     StartCoroutine(Tapping(3));
+    isTapping = false;
 
     yield break;
   }

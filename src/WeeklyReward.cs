@@ -76,7 +76,7 @@ public class WeeklyReward : MonoBehaviour
         }
 
         mins.text = timer.Minutes.ToString("00");
-        hours.text = timer.Hours.ToString("00");
+        hours.text = ((int)timer.TotalHours).ToString("00");
         secs.text = timer.Seconds.ToString("00");
         timer -= new System.TimeSpan(0, 0, 0, 1, 0);
     }
@@ -148,7 +148,7 @@ public class WeeklyReward : MonoBehaviour
             timer = new System.TimeSpan(24, 0, 0);
             SetTimer();
             currentToggle.transform.Find("check").gameObject.SetActive(true);
-            InvokeRepeating("SetTimer", 0f, 1f);
+            InvokeRepeating("SetTimer", 1f, 1f);
             timers.SetActive(true);
         }
     }

@@ -121,6 +121,8 @@ namespace UnityEngine
 
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer) =>
             new RenderTexture { width = width, height = height };
+
+        public static void ReleaseTemporary(RenderTexture temp) { }
     }
 
     public class Canvas : Behaviour { }
