@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -9,8 +8,7 @@ using Xunit;
 // window, and the save across a restart.
 public class LevelRulesTests
 {
-    static List<RopeBase> Ropes => (List<RopeBase>)typeof(Controller)
-        .GetField("ropePool", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Game.controller);
+    static List<RopeBase> Ropes => (List<RopeBase>)RunTests.Field("ropePool");
 
     // Builds `level` as the game does when a run reaches it.
     static void Build(int level)
