@@ -1737,7 +1737,7 @@ public class Controller : MonoBehaviour
         PlaceFlag(lastRope, record);
     }
 
-    void us()
+    void StartNextLevel()
     {
         if (Game.userData.currentLevel > 2)
         {
