@@ -1376,7 +1376,6 @@ public class Controller : MonoBehaviour
             }
 
             bool tapped = false;
-            var touch = Input.touchCount > 0 ? Input.GetTouch(0).fingerId : -1;
             // In builds a tap counts only in its Began phase and only below y = 0.75 * screen
             // width; the comparison uses screen width, not height. The editor uses the mouse
             // button instead.
@@ -1479,20 +1478,20 @@ public class Controller : MonoBehaviour
                         // Turn.
                         if (this.closestRope >= (int)(ropePoolSize * 0.5f))
                         {
-                            float pLeneght = lengthRange.Get();
+                            float pathLenght = lengthRange.Get();
                             var nextChunk1 = new PathChunk()
                             {
-                                length = pLeneght,
+                                length = pathLenght,
                                 obstacleIndex = UnityEngine.Random.Range(0, obstaclePool.Length),
-                                obstacleCount = GetObstacleCount(pLeneght, 10)
+                                obstacleCount = GetObstacleCount(pathLenght, 10)
                             };
 
-                            pLeneght = lengthRange.Get();
+                            pathLenght = lengthRange.Get();
                             var nextChunk2 = new PathChunk()
                             {
-                                length = pLeneght,
+                                length = pathLenght,
                                 obstacleIndex = UnityEngine.Random.Range(0, obstaclePool.Length),
-                                obstacleCount = GetObstacleCount(pLeneght, 10)
+                                obstacleCount = GetObstacleCount(pathLenght, 10)
                             };
                             ConnectLast(true, nextChunk1);
                             ropesSpawnedSinceLastTeleport++;
