@@ -63,11 +63,11 @@ public class GameOverScreen : DUIPanel
 
     public RectTransform coinIcon;
     /// <summary>
-    /// Size of the coin pool. GiftAnimation adds total / cointCount coins per coin, so 100 / 10
+    /// Size of the coin pool. GiftAnimation adds total / coinCount coins per coin, so 100 / 10
     /// gives 10 each. A total that is not a multiple of this loses the remainder through integer
     /// division.
     /// </summary>
-    int cointCount = 10;
+    int coinCount = 10;
     RectTransform[] coins;
     Vector2[] coinPositions;
     float[] coinTimers;
@@ -102,17 +102,17 @@ public class GameOverScreen : DUIPanel
 
         // The coins are instantiated once here and reused by every gift animation. They are
         // parented to this panel so they draw with it.
-        coins = new RectTransform[cointCount];
-        for (int i = 0; i < cointCount; i++)
+        coins = new RectTransform[coinCount];
+        for (int i = 0; i < coinCount; i++)
         {
             coins[i] = Instantiate(coinIcon);
             coins[i].gameObject.SetActive(false);
             coins[i].SetParent(rectTransform);
         }
 
-        coinPositions = new Vector2[cointCount];
-        coinTimers = new float[cointCount];
-        coinSpeeds = new float[cointCount];
+        coinPositions = new Vector2[coinCount];
+        coinTimers = new float[coinCount];
+        coinSpeeds = new float[coinCount];
 
         settingsButton.onClick.AddListener(OnSettingsClicked);
 
@@ -362,7 +362,7 @@ public class GameOverScreen : DUIPanel
         Vector3 coinStartPoint = elements.earnButton.image.rectTransform.position;
         Vector3 coinEndPoint = coinIcon.position;
 
-        for (int i = 0; i < cointCount; i++)
+        for (int i = 0; i < coinCount; i++)
         {
             coinPositions[i] = coinStartPoint + (Vector3)HandyUtilities.Geometry.RandomVector2(10f, 100f);
             coinTimers[i] = 0;
@@ -382,7 +382,7 @@ public class GameOverScreen : DUIPanel
             // The scatter phase lasts about a third of a second. Lerping from the current position
             // with a growing t eases the coins out and reaches the target when t hits 1.
             t += Time.deltaTime * 3;
-            for (int i = 0; i < cointCount; i++)
+            for (int i = 0; i < coinCount; i++)
             {
                 RectTransform c = coins[i];
                 Vector2 p = coinPositions[i];
@@ -393,8 +393,8 @@ public class GameOverScreen : DUIPanel
         }
 
         // The coins fly one at a time. Each waits for the previous one to arrive, so the full
-        // payout takes cointCount arrivals plus a frame each.
-        for (int i = 0; i < cointCount; i++)
+        // payout takes coinCount arrivals plus a frame each.
+        for (int i = 0; i < coinCount; i++)
         {
             var c = coins[i];
             while (coinTimers[i] < 1f)
@@ -405,7 +405,7 @@ public class GameOverScreen : DUIPanel
                 yield return null;
             }
             c.gameObject.SetActive(false);
-            Game.coins += total / cointCount;
+            Game.coins += total / coinCount;
             yield return null;
         }
 

@@ -25,7 +25,7 @@ public class WeeklyReward : MonoBehaviour
     bool readyToReward;
     public GameObject claimButton;
     public GameObject closeButton;
-    int d = 0;
+    int rewardDay = 0;
     public Text levelText;
     public Text coinTextRB;
     public Text mins;
@@ -34,27 +34,27 @@ public class WeeklyReward : MonoBehaviour
     public GameObject timers;
     GameObject currentToggle;
 
-    int dayz;
+    int currentDay;
     System.TimeSpan timer;
-    int cointCount = 10;
+    int coinCount = 10;
     /// <summary>
-    /// cointCount coin icons are created once and reused by every reward animation. The panel
+    /// coinCount coin icons are created once and reused by every reward animation. The panel
     /// starts hidden.
     /// </summary>
     public void Init()
     {
 
 
-        coins = new RectTransform[cointCount];
-        for (int i = 0; i < cointCount; i++)
+        coins = new RectTransform[coinCount];
+        for (int i = 0; i < coinCount; i++)
         {
             coins[i] = Instantiate(coinIcon);
             coins[i].gameObject.SetActive(false);
             coins[i].SetParent(transform);
         }
-        coinPositions = new Vector2[cointCount];
-        coinTimers = new float[cointCount];
-        coinSpeeds = new float[cointCount];
+        coinPositions = new Vector2[coinCount];
+        coinTimers = new float[coinCount];
+        coinSpeeds = new float[coinCount];
 
         gameObject.SetActive(false);
     }
@@ -68,7 +68,7 @@ public class WeeklyReward : MonoBehaviour
         if (timer.Seconds < 0)
         {
             
-            Show(dayz, true, new System.TimeSpan(24, 0, 0));
+            Show(currentDay, true, new System.TimeSpan(24, 0, 0));
             // Show starts no repeat when the reward is ready, so this stops the countdown
             // entirely.
             CancelInvoke();
@@ -81,14 +81,14 @@ public class WeeklyReward : MonoBehaviour
         timer -= new System.TimeSpan(0, 0, 0, 1, 0);
     }
 
-    public void Show(int days, bool reward25, System.TimeSpan timeTillNext)
+    public void Show(int days, bool rewardReady, System.TimeSpan timeTillNext)
     {
-        dayz = days;
-        timers.SetActive(!reward25);
+        currentDay = days;
+        timers.SetActive(!rewardReady);
         timer = timeTillNext;
         levelText.text = Game.userData.endlessMode ? Local.Localize("BEST") + " " + Game.userData.highscore.ToString() : Local.Localize("LEVEL") + " " + Game.userData.currentLevel.ToString();
         coinTextRB.text = Game.userData.coins.ToString();
-        readyToReward = reward25;
+        readyToReward = rewardReady;
         gameObject.SetActive(true);
         if (!readyToReward)
         {
@@ -97,26 +97,26 @@ public class WeeklyReward : MonoBehaviour
 
         // For days 1 to 4 the tiles begin at the current day. From day 4 on they stay pinned to
         // begin at DAY 4. E.g. with days 2 the tiles read DAY 2, DAY 3, and so on.
-        int days_ = days < 4 ? days : 4;
-        d = days;
+        int firstTileDay = days < 4 ? days : 4;
+        rewardDay = days;
         for (int i = 0; i < toggles.Length; i++)
         {
             GameObject toggle = toggles[i];
             Transform check = toggle.transform.Find("check");
             Text day = toggle.transform.Find("dayText").GetComponent<Text>();
             Text txtCoins = toggle.transform.Find("coinText").GetComponent<Text>();
-            day.text = "DAY " + (days_ + i);
+            day.text = "DAY " + (firstTileDay + i);
             // A tile counts as reached when its day is at most days. The last reached tile becomes
             // currentToggle, the one checked on claim.
-            bool checkInverse = days_ + i < days + 1;
-            txtCoins.text = string.Format("{0}", GetRewardAmount(days_+i));
-            toggle.transform.Find("blue").gameObject.SetActive(!checkInverse);
-            toggle.transform.Find("pink").gameObject.SetActive(checkInverse);
-            if (checkInverse)
+            bool reached = firstTileDay + i < days + 1;
+            txtCoins.text = string.Format("{0}", GetRewardAmount(firstTileDay+i));
+            toggle.transform.Find("blue").gameObject.SetActive(!reached);
+            toggle.transform.Find("pink").gameObject.SetActive(reached);
+            if (reached)
             {
                 currentToggle = toggle;
             }
-            check.gameObject.SetActive(days_ + i < days +1);
+            check.gameObject.SetActive(firstTileDay + i < days +1);
         }
 
         // While the reward is unclaimed, the current tile shows no check. Claim puts the check
@@ -140,7 +140,7 @@ public class WeeklyReward : MonoBehaviour
             Game.sound.Play(Game.sound.coin1);
             // Pays the amount for the days value given to Show. Any day outside 1 to 7 falls to
             // the default of 20.
-            Reward(GetRewardAmount(d));
+            Reward(GetRewardAmount(rewardDay));
             
             readyToReward = false;
             claimButton.SetActive(false);
@@ -243,7 +243,7 @@ public class WeeklyReward : MonoBehaviour
         Vector3 coinStartPoint = transform.position;
         Vector3 coinEndPoint = coinIcon.position;
 
-        for (int i = 0; i < cointCount; i++)
+        for (int i = 0; i < coinCount; i++)
         {
             coinPositions[i] = coinStartPoint + (Vector3)HandyUtilities.Geometry.RandomVector2(10f, 100f);
             coinTimers[i] = 0;
@@ -264,7 +264,7 @@ public class WeeklyReward : MonoBehaviour
         while (timer <1f)
         {
             timer += Time.deltaTime * 3;
-            for (int i = 0; i < cointCount; i++)
+            for (int i = 0; i < coinCount; i++)
             {
                 RectTransform icon = coins[i];
                 Vector2 startPos = coinPositions[i];
@@ -274,7 +274,7 @@ public class WeeklyReward : MonoBehaviour
         }
 
         // Coins fly home one at a time, and each coin's share is credited only when it lands.
-        for (int i = 0; i < cointCount; i++)
+        for (int i = 0; i < coinCount; i++)
         {
             RectTransform icon = coins[i];
 
@@ -292,7 +292,7 @@ public class WeeklyReward : MonoBehaviour
 
             // Every reward amount is a multiple of 10, so each of the 10 coins adds an exact
             // share, e.g. 60 gives 6 per coin.
-            Game.coins += total / cointCount;
+            Game.coins += total / coinCount;
             coinTextRB.text = Game.coins.ToString();
 
             yield return null;
