@@ -223,7 +223,7 @@ public class Local : MonoBehaviour
         var list = System.Enum.GetValues(typeof(Language));
         if ((int)currentLang < list.Length - 1)
         {
-            currentLang = (Language)currentLang + 1;
+            currentLang = currentLang + 1;
         }
         else {
             currentLang = (Language)list.GetValue(0);

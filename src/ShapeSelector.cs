@@ -55,7 +55,7 @@ public class ShapeSelector : MonoBehaviour, IDragHandler, IDropHandler, IPointer
     cells = new Cell[shapes.Count];
     for (int i = 0; i < shapes.Count; i++) {
       Shape shape = shapes[i];
-      Image image = Instantiate(cellPrefab) as Image;
+      Image image = Instantiate(cellPrefab);
       image.rectTransform.SetParent(this.container);
 
       Cell c = new Cell() {

@@ -33,7 +33,7 @@ public class Splashes : MonoBehaviour {
     int count = 10;
     this.splashes = new Splash[count];
     for (int i = 0; i < count; i++) {
-      SpriteRenderer r = Instantiate(prefab) as SpriteRenderer;
+      SpriteRenderer r = Instantiate(prefab);
       // Clones share the template's parent and rotation, so positionRange is measured in that
       // parent's local space.
       r.transform.SetParent(this.prefab.transform.parent);
