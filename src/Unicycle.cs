@@ -131,11 +131,11 @@ public class Unicycle : MonoBehaviour
 
         pedals.position = wheel.transform.position;
         Vector3 euler = pedals.localEulerAngles;
-        // angVel holds the wheel's Euler angles. The pedals copy x and y and turn in z against
-        // horizontal speed, e.g. 3 degrees per frame at 2 units/s.
-        Vector3 angVel = wheel.transform.localEulerAngles;
-        euler.x = angVel.x;
-        euler.y = angVel.y;
+        // The pedals copy the wheel's x and y angles and turn in z against horizontal speed, e.g. 3
+        // degrees per frame at 2 units/s.
+        Vector3 wheelEuler = wheel.transform.localEulerAngles;
+        euler.x = wheelEuler.x;
+        euler.y = wheelEuler.y;
         euler.z -= wheel.velocity.x * 1.5f;
         pedals.localEulerAngles = euler;
         leftRope.Update();
