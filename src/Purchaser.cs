@@ -144,7 +144,7 @@ public class Purchaser : MonoBehaviour, IStoreListener
     }
 
     // Start a purchase through an app store.
-    public void BuyProductID(GameProduct gemProduct)
+    public void BuyProductID(GameProduct gameProduct)
     {
         if (!AdsService.SharedInstance().IsInternetConnected())
         {
@@ -164,7 +164,7 @@ public class Purchaser : MonoBehaviour, IStoreListener
                 AdsService.SharedInstance().StoreLoad();
                 // ... look up the Product reference with the general product identifier and the Purchasing 
                 // system's products collection.
-                Product product = m_StoreController.products.WithID(gemProduct.ProductID);
+                Product product = m_StoreController.products.WithID(gameProduct.ProductID);
 
                 // If the look up found a product for this device's store and that product is ready to be sold ... 
                 if (product != null && product.availableToPurchase)
