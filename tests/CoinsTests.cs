@@ -3,7 +3,7 @@ using Xunit;
 
 public class CoinsTests
 {
-    // Job 9: dragging the strip to a locked shape, unlocking it for its cost; the next run uses it.
+    // Dragging the strip to a locked shape, unlocking it for its cost; the next run uses it.
     [Fact]
     public void UnlockedShapeIsUsedOnTheNextRun()
     {
@@ -22,7 +22,7 @@ public class CoinsTests
         Assert.False(Game.controller.player.dead);
     }
 
-    // Job 10: the rewarded video, the first Facebook and Twitter visits, rating, and the gift 6 hours
+    // The rewarded video, the first Facebook and Twitter visits, rating, and the gift 6 hours
     // after the last one give 100 coins each.
     [Fact]
     public void FreeCoinsFromVideoVisitsRatingAndGift()
@@ -58,7 +58,7 @@ public class CoinsTests
         Assert.Equal(coins, Game.coins);
     }
 
-    // Rule (Game.LoadSave): a launch sooner than 24 hours after the last one waits; a skipped calendar
+    // Game.LoadSave: a launch sooner than 24 hours after the last one waits; a skipped calendar
     // day resets the streak to 1. (A launch a day later is the daily reward test's.)
     [Theory]
     [InlineData(20, 2, 2, false)]
@@ -77,7 +77,7 @@ public class CoinsTests
         Assert.Contains("\"DAY " + Math.Min(expected, 4) + "\"", s);
     }
 
-    // Rule (WeeklyReward): the seventh day pays 200 coins.
+    // WeeklyReward: the seventh day pays 200 coins.
     [Fact]
     public void SeventhDayPays200()
     {

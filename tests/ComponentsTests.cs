@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Sound, the unicycle rig and the small components (jobs 18, 19, 20), through the scene that holds them.
+// Sound, the unicycle rig and the small components, through the scene that holds them.
 public class ComponentsTests
 {
     static float Metres(string text) => float.Parse(text.Replace(" m", ""), CultureInfo.InvariantCulture);

@@ -38,7 +38,7 @@ static class DeathRuns
 
 public class DeathTests
 {
-    // Job 7: a death at score 3 offers the continue. The video resurrects with a 3-2-1 countdown and
+    // A death at score 3 offers the continue. The video resurrects with a 3-2-1 countdown and
     // the run goes on (the continue timer does not end it later); the second death of the run goes
     // straight to game over. The next run continues for 20 coins; with fewer coins the pay button is
     // not offered, and the timer running out ends the run.
@@ -89,7 +89,7 @@ public class DeathTests
         Assert.Equal(3, Game.userData.endlessAttemptsCount);
     }
 
-    // Rule (Game.KillPlayer): in level mode the continue is offered from level 4 after 3 turns.
+    // Game.KillPlayer: in level mode the continue is offered from level 4 after 3 turns.
     [Fact]
     public void LevelModeOffersTheContinueAfterThreeTurns()
     {
@@ -101,7 +101,7 @@ public class DeathTests
         Assert.Contains("panel ContinueMenu", DeathRuns.Die(play));
     }
 
-    // Job 8: the game over screen's texts follow the mode; mode switch, settings and back, play again.
+    // The game over screen's texts follow the mode; mode switch, settings and back, play again.
     [Fact]
     public void GameOverScreenSwitchesModeOpensSettingsAndPlaysAgain()
     {
@@ -129,7 +129,7 @@ public class DeathTests
         Assert.False(Game.controller.player.dead);
     }
 
-    // Job 15: a death takes a screenshot into the data folder; share sends it with the text.
+    // A death takes a screenshot into the data folder; share sends it with the text.
     [Fact]
     public void DeathScreenshotIsSharedWithTheText()
     {
@@ -148,7 +148,7 @@ public class DeathTests
         Assert.Contains("android.intent.extra.TEXT=\"OMG #", s);
     }
 
-    // Job 16: sign-in at launch, the leaderboard and achievements screens, reports of attempts, the
+    // Sign-in at launch, the leaderboard and achievements screens, reports of attempts, the
     // level reached and the endless best.
     [Fact]
     public void GooglePlayGetsSignInScreensAndReports()

@@ -5,7 +5,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Jobs 2 (daily reward), 3 (start a run), 4 (tutorial), 5 (level mode), 6 (endless mode), 11 (pause).
+// The daily reward, starting a run, the tutorial, level mode, endless mode and pause.
 public class RunTests
 {
     // The controller's private state, as its inspector shows it.

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using Purchasing = UnityEngine.Purchasing.StandardPurchasingModule;
 
-// Settings, purchases, ads and localization (jobs 12, 13, 14, 17) and the rules they rest on.
+// Settings, purchases, ads and localization and the rules they rest on.
 public class ServicesTests
 {
     static int Count(string text, string pattern) => Regex.Matches(text, pattern).Count;
