@@ -50,15 +50,13 @@ public class FBAudienceNetworkController : BaseController {
     private IEnumerator LoadInterstitial() {
         // Waits one frame so the ad object is created after Awake has finished.
         yield return null;
-        var placementId = string.Empty;
-        // The Android placement id is always used here; the iOS id field is never read.
-        placementId = androidInterstitialId;
         // The ad this one replaces is released, and nothing counts as loaded until the new one is.
         if (this.interstitialAd != null) {
             this.interstitialAd.Dispose();
         }
         isLoaded = false;
-        interstitialAd = new AudienceNetwork.InterstitialAd(placementId);
+        // The Android placement id is always used here; the iOS id field is never read.
+        interstitialAd = new AudienceNetwork.InterstitialAd(androidInterstitialId);
         // Registers the ad with this game object, so disposing it in OnDestroy ties its lifetime
         // to this component.
         this.interstitialAd.Register(this.gameObject);
