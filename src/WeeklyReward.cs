@@ -116,7 +116,7 @@ public class WeeklyReward : MonoBehaviour
             {
                 currentToggle = toggle;
             }
-            check.gameObject.SetActive(firstTileDay + i < days +1);
+            check.gameObject.SetActive(reached);
         }
 
         // While the reward is unclaimed, the current tile shows no check. Claim puts the check
